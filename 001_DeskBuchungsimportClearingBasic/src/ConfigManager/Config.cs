@@ -1,0 +1,12 @@
+namespace Desk.Buchungsimport.ClearingBasic.ConfigManager
+{
+    /// <summary>
+    /// Has no members yet.
+    /// </summary>
+    public class Config
+    {
+   
+
+    }
+
+}
