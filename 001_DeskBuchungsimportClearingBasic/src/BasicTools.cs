@@ -402,16 +402,17 @@ namespace Desk.Buchungsimport.ClearingBasic
         /// <returns></returns>
         public string GetImportFileDefinition(string PlugIn)
         {
-            // The configuration is read from the database but not used; the method always returns
-            // an empty string.
+            // Returns the stored configuration, or nothing when none is stored for the plug-in.
             var config = _mandant.MainDevice.ConnectionAdoNet.Lookup.GetString("Config","DDGBuchungsautomatConfig","PlugIn = '" + (PlugIn ?? string.Empty).Replace("'", "''") + "'");
 
-            return string.Empty;
+            return config;
 
         }
 
         public string SetImportFileDefinition(string PlugIn, string config)
         {
+            _mandant.MainDevice.ConnectionAdoNet.ExecuteNonQuery("DELETE FROM DDGBuchungsautomatConfig WHERE PlugIn = @p0", PlugIn);
+            _mandant.MainDevice.ConnectionAdoNet.ExecuteNonQuery("INSERT INTO DDGBuchungsautomatConfig (PlugIn, Config) VALUES (@p0, @p1)", PlugIn, config);
             return string.Empty;
 
         }

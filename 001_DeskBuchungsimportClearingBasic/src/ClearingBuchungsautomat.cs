@@ -190,7 +190,7 @@ namespace Desk.Buchungsimport.ClearingBasic
 
         /// <summary>
         /// Loads one holding row by ID for this client, or returns null if it is missing or any
-        /// read fails. The Steuer fields and the currency are not loaded here.
+        /// read fails. The Steuer fields are not loaded here.
         /// </summary>
         public static BuchungsTransferObject LoadBuchungsautomat(int Id)
         {
@@ -216,6 +216,7 @@ namespace Desk.Buchungsimport.ClearingBasic
                     Correct.Buchungstext = Reader.GetString("Buchungstext");
                     Correct.Buchungsmemo = Reader.GetString("Buchungsmemo");
                     Correct.Betrag = Reader.GetDecimal("Buchungsbetrag");
+                    Correct.WKZ = Reader.GetString("Buchungswaehrung");
                     Correct.BetragEW = Reader.GetDecimal("Eigenwaehrungsbetrag");
                     Correct.Attribut = Reader.GetInt32("Buchungsschluessel");
                     Correct.Adresse = Reader.GetInt32("Adresse");
