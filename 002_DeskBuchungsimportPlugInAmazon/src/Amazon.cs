@@ -171,7 +171,7 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                 SKList.Add(settings.COMPENSATED_CLAWBACK);
                 SKList.Add(settings.CSBA);
                 // Validieren der Sachkontoeinstellungen
-                SachkontenValidator.exists( SKList, ref error);
+                SachkontenValidator.exists( SKList, out error);
                 if (!string.IsNullOrEmpty(error))
                 {
                     Logger.LogInformation("Fehler in den Sachkonteneinstellungen: " + error, null);
@@ -186,10 +186,10 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
 				if(string.IsNullOrEmpty(settings.culture))
                 {
 					Logger.LogInformation("Fehler: Bitte Ländereinstellung engeben", null);
-					return new ParseImportFileResult(1, null, "Bitte Ländereinstellung engeben");
+					return new ParseImportFileResult(-1, null, "Bitte Ländereinstellung engeben");
                 }
                 //Validieren der Steuercodeeinstellungen
-                if(!SteuerValidator.validate(settings.GebuehrMitSteuerBuchen, settings.Steuercode, ref error))
+                if(!SteuerValidator.validate(settings.GebuehrMitSteuerBuchen, settings.Steuercode, out error))
                 {
                     Logger.LogInformation("Fehler: "+ error, null);
                     return new ParseImportFileResult(-1, null, error);
@@ -217,7 +217,7 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                 // into a closed period are caught here, before anything is saved.
                 List<string> orderdates = (records.Select(c => c.posteddate).Distinct()).Skip(1).ToList();
                 Logger.LogInformation("Prüfen der Perioden", null);
-                if (!BasicTools.checkPerioden(orderdates, ref Meldung))
+                if (!BasicTools.checkPerioden(orderdates, out Meldung))
                 {
                     Logger.LogInformation(Meldung, null);
                     return new ParseImportFileResult(-1, null, Meldung);

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using Desk.Buchungsimport.ClearingBasic;
+using Desk.Buchungsimport.IPlugIn;
+using Newtonsoft.Json.Linq;
 using Sagede.OfficeLine.Engine;
 using Xunit;
 
@@ -23,6 +26,26 @@ namespace Desk.Tests
             ClearingBuchungsautomat.Init(mandant);
             return mandant;
         }
+
+        /// <summary>
+        /// Imports a report as the host does: settings from the example's JSON with some values
+        /// changed, the order field, and the stored import definition where one is given.
+        /// </summary>
+        public static ParseImportFileResult Import(IDeskPlugIn plugin, string example, string report, string content,
+            object changes = null, string definition = null, string field = "WSBestellNr")
+        {
+            var settings = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "examples", example, "settings.json")));
+            if (changes != null) settings.Merge(JObject.FromObject(changes));
+            plugin.Settings = settings.ToObject(plugin.SettingsType);
+            plugin.TransactionIDFieldName = field;
+            string file = LastFile = Temp(report, content);
+            return definition == null ? plugin.ParseImportFile(file, new DateTime(2026, 3, 31))
+                : plugin.ParseImportFile(file, new DateTime(2026, 3, 31), definition);
+        }
+
+        public static string LastFile { get; private set; }
+
+        public static List<BuchungsTransferObject> Rows(int sitzung) => ClearingBuchungsautomat.LoadeBuchungenBySitzungsID(sitzung);
 
         public static string Temp(string name, string content)
         {
