@@ -17,7 +17,7 @@ namespace ImportHost
     {
         public static int Main(string[] args)
         {
-            Console.OutputEncoding = new System.Text.UTF8Encoding(false);
+            Console.SetOut(new StreamWriter(Console.OpenStandardOutput(), new System.Text.UTF8Encoding(false)) { AutoFlush = true });
             var list = args.ToList();
             string Option(string name, string fallback)
             {
