@@ -124,7 +124,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
         /// Written with "ue" while other headers here use umlauts. The Name must follow the
         /// spelling the report actually uses, not the style of the neighbouring columns.
         /// </summary>
-        [CsvColumnAttribute(Name = "Internationale Gebuehr")]
+        [CsvColumnAttribute(Name = "Internationale Gebühr")]
         public string Internationale_Gebuehr { get; set; }
 
         [CsvColumnAttribute(Name = "Transaktionsbetrag (inkl. Kosten)")]

@@ -14,6 +14,7 @@ using Desk.Buchungsimport.Tools;
 using Desk.Buchungsimport.ClearingBasic.Models;
 using Desk.Buchungsimport.Core;
 using Desk.Buchungsimport.ClearingBasic.Transformatoren;
+using Buchungsdefinition = Desk.Buchungsimport.ClearingBasic.Models.Buchungsdefinition;
 
 namespace Desk.Buchungsimport.PlugIn.Ebay
 {

@@ -1,5 +1,5 @@
 using Desk.Buchungsimport.ClearingBasic;
-using Desk.Buchungsimport.ClearingBasic.ClearingBuchung;
+using static Desk.Buchungsimport.ClearingBasic.ClearingBuchung;
 using Desk.Buchungsimport.ClearingBasic.Validators;
 using Desk.Buchungsimport.IPlugIn;
 using Desk.Buchungsimport.Tools;
@@ -279,7 +279,7 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
                 // file is read.
                 if (string.IsNullOrEmpty(settings.culture))
                 {
-                    return new ParseImportFileResult(1, null, "Bitte Ländereinstellung engeben");
+                    return new ParseImportFileResult(-1, null, "Bitte Ländereinstellung engeben");
                 }
 
                 // The tax flag and tax code are validated together before any booking is made.

@@ -31,10 +31,12 @@ namespace Desk.Tests
         /// Imports a report as the host does: settings from the example's JSON with some values
         /// changed, the order field, and the stored import definition where one is given.
         /// </summary>
-        public static ParseImportFileResult Import(IDeskPlugIn plugin, string example, string report, string content,
+        public static ParseImportFileResult Import(IDeskPlugIn plugin, string example, string report, string content = null,
             object changes = null, string definition = null, string field = "WSBestellNr")
         {
-            var settings = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "examples", example, "settings.json")));
+            string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "examples", example);
+            var settings = JObject.Parse(File.ReadAllText(Path.Combine(dir, "settings.json")));
+            content = content ?? File.ReadAllText(Path.Combine(dir, report));
             if (changes != null) settings.Merge(JObject.FromObject(changes));
             plugin.Settings = settings.ToObject(plugin.SettingsType);
             plugin.TransactionIDFieldName = field;

@@ -128,12 +128,12 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
 
                 if (!string.IsNullOrEmpty(onError))
                 {
-                    return new ParseImportFileResult(1, null, onError);
+                    return new ParseImportFileResult(-1, null, onError);
                 }
 
                 if (string.IsNullOrEmpty(settings.culture))
                 {
-                    return new ParseImportFileResult(1, null, "Bitte Ländereinstellung engeben");
+                    return new ParseImportFileResult(-1, null, "Bitte Ländereinstellung engeben");
                 }
 
 
@@ -168,7 +168,7 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
                 ClearingBuchungsautomat.Init(Kopfzeile,
                                              Filename,
                                              Name,
-                                             sitzungsNr: settings.SitzungName);
+                                             SitzungsName: settings.SitzungName);
 
 
                 /// PRÜFEN
@@ -256,7 +256,7 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
                 if (!Directory.Exists(ImportDir)) Directory.CreateDirectory(ImportDir);
                 File.Move(Filename, ImportDir + "\\" + Path.GetFileName(Filename));
 
-                return new ParseImportFileResult(sitzungsNr: ClearingBuchungsautomat.Sitzung, exception: null, customMessage: null);
+                return new ParseImportFileResult(stapelID: ClearingBuchungsautomat.Sitzung, exception: null, info: null);
 
             }
             catch (Exception e)
