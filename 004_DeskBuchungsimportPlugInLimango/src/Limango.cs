@@ -6,6 +6,7 @@ using System.IO;
 using Desk.Buchungsimport.ClearingBasic;
 using Desk.Buchungsimport.ClearingBasic.Models;
 using Desk.Buchungsimport.ClearingBasic.Transformatoren;
+using Buchungsdefinition = Desk.Buchungsimport.ClearingBasic.Models.Buchungsdefinition;
 using Desk.Buchungsimport.IPlugIn;
 using Desk.Buchungsimport.PlugIn.Limango.Properties;
 using Desk.Buchungsimport.Tools;

@@ -75,7 +75,7 @@ namespace Desk.Buchungsimport.PlugIn.Mollie
             SachkontenValidator.exists(sachkonten, out errorMsg);
 
             if (!string.IsNullOrEmpty(errorMsg)) return new ParseImportFileResult(-1, null, errorMsg);
-            if (string.IsNullOrEmpty(settings.culture)) return new ParseImportFileResult(1, null, "Bitte Ländereinstellung engeben");
+            if (string.IsNullOrEmpty(settings.culture)) return new ParseImportFileResult(-1, null, "Bitte Ländereinstellung engeben");
 
             if (!SteuerValidator.validate(settings.GebuehrMitSteuerBuchen, settings.Steuercode, out errorMsg))
             {

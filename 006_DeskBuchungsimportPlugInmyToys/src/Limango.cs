@@ -11,6 +11,7 @@ using Desk.Buchungsimport.ClearingBasic.Models.Converter;
 using Newtonsoft.Json;
 using Desk.Buchungsimport.ClearingBasic.Models;
 using Desk.Buchungsimport.ClearingBasic.Transformatoren;
+using Buchungsdefinition = Desk.Buchungsimport.ClearingBasic.Models.Buchungsdefinition;
 
 
 namespace Desk.Buchungsimport.PlugIn.myToys
@@ -50,6 +51,11 @@ namespace Desk.Buchungsimport.PlugIn.myToys
         #region IDeskPlugIn Methode
 
         #region ParseImportFile
+        public Desk.Buchungsimport.IPlugIn.ParseImportFileResult ParseImportFile(String Filename, DateTime Buchungsdatum)
+        {
+            throw new NotSupportedException();
+        }
+
         public Desk.Buchungsimport.IPlugIn.ParseImportFileResult ParseImportFile(String Filename, DateTime Buchungsdatum , string config)
       {
             // Meldung - Start
@@ -76,7 +82,7 @@ namespace Desk.Buchungsimport.PlugIn.myToys
 
             // pflichtfelder prüfen
         if (string.IsNullOrEmpty(settings.culture))
-              return new Desk.Buchungsimport.IPlugIn.ParseImportFileResult((int)1, null, "Bitte Ländereinstellung engeben");
+              return new Desk.Buchungsimport.IPlugIn.ParseImportFileResult((int)-1, null, "Bitte Ländereinstellung engeben");
 
             // json config laden
             ImportFileConfig c = JsonConvert.DeserializeObject<ImportFileConfig>(config);
@@ -137,7 +143,7 @@ namespace Desk.Buchungsimport.PlugIn.myToys
             if (!Directory.Exists(Archivordner)) Directory.CreateDirectory(Archivordner);
             File.Move (Filename, Archivordner+@"\"+ Path.GetFileName(Filename));
 
-            return new Buchungsimport.IPlugIn.ParseImportFileResult(ClearingBuchungsautomat.Sitzung);
+            return new Buchungsimport.IPlugIn.ParseImportFileResult(ClearingBuchungsautomat.Sitzung, null, null);
         }
         #endregion
         #endregion

@@ -8,6 +8,7 @@ using Desk.Buchungsimport.ClearingBasic;
 using Desk.Buchungsimport.ClearingBasic.Models;
 using Desk.Buchungsimport.IPlugIn;
 using Desk.Buchungsimport.ClearingBasic.Transformatoren;
+using Buchungsdefinition = Desk.Buchungsimport.ClearingBasic.Models.Buchungsdefinition;
 using Desk.Buchungsimport.PlugIn.Klarna.Properties;
 using Desk.Buchungsimport.ClearingBasic.Validators;
 using Desk.Buchungsimport.Tools;
@@ -57,6 +58,11 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
             }
         }
 
+        public ParseImportFileResult ParseImportFile(string Filename, DateTime Buchungsdatum)
+        {
+            throw new NotSupportedException();
+        }
+
         public ParseImportFileResult ParseImportFile(string Filename, DateTime Buchungsdatum, string config)
         {
             Logger.LogInformation("Starte Import Klarna Version " + plugInVersion, null);
@@ -75,7 +81,7 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
 
             // All three accounts must exist before anything is parsed; a non-empty msg aborts with
             // -1.
-            SachkontenValidator.exists(konten, ref msg);
+            SachkontenValidator.exists(konten, out msg);
             if (!string.IsNullOrEmpty(msg))
             {
                 return new ParseImportFileResult(-1, null, msg);
@@ -83,10 +89,10 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
            
             if (string.IsNullOrEmpty(settings.culture))
             {
-                return new ParseImportFileResult(1, null, "Bitte Ländereinstellung engeben");
+                return new ParseImportFileResult(-1, null, "Bitte Ländereinstellung engeben");
             }
             
-            if (!SteuerValidator.validate(settings.GebuehrMitSteuerBuchen, settings.Steuercode, ref msg))
+            if (!SteuerValidator.validate(settings.GebuehrMitSteuerBuchen, settings.Steuercode, out msg))
             {
                 Logger.LogInformation("Fehler: " + msg, null);
                 return new ParseImportFileResult(-1, null, msg);

@@ -68,6 +68,11 @@ namespace Desk.Buchungsimport.PlugIn.Saferpay
             set { settings = value as MySettings; }
         }
 
+        public ParseImportFileResult ParseImportFile(string Filename, DateTime Buchungsdatum)
+        {
+            throw new NotSupportedException();
+        }
+
         public ParseImportFileResult ParseImportFile(string Filename, DateTime Buchungsdatum, string config)
         {
 
@@ -88,18 +93,18 @@ namespace Desk.Buchungsimport.PlugIn.Saferpay
 
             // The validator reports problems through the ref string, so emptiness of error decides
             // the abort. It runs before the file is opened.
-            SachkontenValidator.exists(sachkonten, ref error);
+            SachkontenValidator.exists(sachkonten, out error);
             if (!string.IsNullOrEmpty(error))
                 return new ParseImportFileResult(-1, null, error);
 
             // The culture is required because the transformer uses it to read amounts and dates
             // from the rows.
             if (string.IsNullOrEmpty(settings.culture))
-                return new ParseImportFileResult(1, null, "Bitte Ländereinstellung engeben");
+                return new ParseImportFileResult(-1, null, "Bitte Ländereinstellung engeben");
 
 
             // Checks the fee tax flag against the tax code before anything is booked.
-            if (!SteuerValidator.validate(settings.GebuehrMitSteuerBuchen, settings.Steuercode, ref error))
+            if (!SteuerValidator.validate(settings.GebuehrMitSteuerBuchen, settings.Steuercode, out error))
             {
                 Logger.LogInformation("Fehler: " + error, null);
                 return new ParseImportFileResult(-1, null, error);

@@ -73,12 +73,12 @@ namespace Desk.Buchungsimport.PlugIn.Cdiscount
                 accounts.Add(settings.SachkontoGebuehr);
                 accounts.Add(settings.SachkontoKlaerung);
                 accounts.Add(settings.SachkontoAndereGebuehr);
-                SachkontenValidator.exists(accounts, ref errorMessage);
+                SachkontenValidator.exists(accounts, out errorMessage);
                 if (!string.IsNullOrEmpty(errorMessage)) return new ParseImportFileResult(-1, null, errorMessage);
 
-                if (string.IsNullOrEmpty(settings.culture)) return new ParseImportFileResult(1, null, "Bitte Ländereinstellung engeben");
+                if (string.IsNullOrEmpty(settings.culture)) return new ParseImportFileResult(-1, null, "Bitte Ländereinstellung engeben");
 
-                if (!SteuerValidator.validate(settings.GebuehrMitSteuerBuchen,settings.Steuercode, ref errorMessage))
+                if (!SteuerValidator.validate(settings.GebuehrMitSteuerBuchen,settings.Steuercode, out errorMessage))
                 {
                     Logger.LogInformation("Fehler: " + errorMessage);
                     return new ParseImportFileResult(-1, null, errorMessage);
@@ -187,7 +187,7 @@ namespace Desk.Buchungsimport.PlugIn.Cdiscount
                 File.Move(Filename, directory + "\\" + Path.GetFileName(Filename));
 
                 // On success the session value from ClearingBuchungsautomat is returned; every
-                // failure path returns -1 or 1.
+                // failure path returns -1.
                 return new ParseImportFileResult(ClearingBuchungsautomat.Sitzung, null, null);
             }
             catch (Exception Ex)

@@ -53,9 +53,17 @@ namespace ImportHost
                     plugin.TransactionIDFieldName = field;
                     var buchungsdatum = date == null ? DateTime.Today : DateTime.ParseExact(date, "yyyy-MM-dd", null);
                     string config = tools.GetImportFileDefinition(plugin.Name);
-                    var result = string.IsNullOrEmpty(config)
-                        ? plugin.ParseImportFile(Path.GetFullPath(list[3]), buchungsdatum)
-                        : plugin.ParseImportFile(Path.GetFullPath(list[3]), buchungsdatum, config);
+                    ParseImportFileResult result;
+                    try
+                    {
+                        result = string.IsNullOrEmpty(config)
+                            ? plugin.ParseImportFile(Path.GetFullPath(list[3]), buchungsdatum)
+                            : plugin.ParseImportFile(Path.GetFullPath(list[3]), buchungsdatum, config);
+                    }
+                    catch (Exception ex)
+                    {
+                        result = new ParseImportFileResult(-1, ex, null);
+                    }
                     Console.WriteLine("Plug-in: {0} {1}, Icon {2}", plugin.Name, plugin.Version, plugin.Icon?.Size);
                     Console.WriteLine("StapelID: {0}", result.StapelID);
                     Console.WriteLine("Info: {0}", result.Info);

@@ -34,13 +34,18 @@ namespace Desk.Tests
         public static ParseImportFileResult Import(IDeskPlugIn plugin, string example, string report, string content = null,
             object changes = null, string definition = null, string field = "WSBestellNr")
         {
-            string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "examples", example);
-            var settings = JObject.Parse(File.ReadAllText(Path.Combine(dir, "settings.json")));
-            content = content ?? File.ReadAllText(Path.Combine(dir, report));
+            content = content ?? File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "examples", example, report));
+            return ImportFile(plugin, example, Temp(report, content), changes, definition, field);
+        }
+
+        public static ParseImportFileResult ImportFile(IDeskPlugIn plugin, string example, string file,
+            object changes = null, string definition = null, string field = "WSBestellNr")
+        {
+            var settings = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "examples", example, "settings.json")));
             if (changes != null) settings.Merge(JObject.FromObject(changes));
             plugin.Settings = settings.ToObject(plugin.SettingsType);
             plugin.TransactionIDFieldName = field;
-            string file = LastFile = Temp(report, content);
+            LastFile = file;
             return definition == null ? plugin.ParseImportFile(file, new DateTime(2026, 3, 31))
                 : plugin.ParseImportFile(file, new DateTime(2026, 3, 31), definition);
         }
