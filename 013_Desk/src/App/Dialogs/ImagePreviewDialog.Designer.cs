@@ -34,9 +34,9 @@ namespace App.Dialogs
         private void InitCaption()
         {
             // Buttons
-            btnOk.Text = Messages.DAsme4x7wliLivWonJe.LookupText(this.Name + ".btnOk." + btnOk.Name, btnOk.Text);
+            btnOk.Text = rqx1SuxGdr8eSQDg28L.Messages.LookupText(this.Name + ".btnOk." + btnOk.Name, btnOk.Text);
             // other
-            this.Text = Messages.DAsme4x7wliLivWonJe.LookupText(this.Name, this.Text);
+            this.Text = rqx1SuxGdr8eSQDg28L.Messages.LookupText(this.Name, this.Text);
         }
 
         private void InitFromResource(string base64Photo)

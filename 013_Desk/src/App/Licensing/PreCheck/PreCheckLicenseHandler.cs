@@ -18,7 +18,7 @@ namespace App.Licensing.PreCheck
         /// Метод отображает форму активации лицензии
         /// </summary>
         /// <returns>Типизированный ответ проверки лицензий</returns> 
-        internal override (Desk.Licenses.Model.Checked.PreCheckLicenseCheckedResponsePreCheckLicenseCheckedResult TypificalResponse, string newKey) RequestLicense()
+        internal override (Desk.Licenses.Model.Checked.PreCheckLicenseCheckedResponsePreCheckLicenseCheckedResult result, string licenseKey) RequestLicense()
         {
             // The form is disposed when the using block exits, so the check result and entered key
             // have to be read inside the block, before disposal.

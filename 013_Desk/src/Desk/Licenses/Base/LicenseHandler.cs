@@ -11,7 +11,7 @@ using Desk.Licenses.Contracts;
 using Desk.Licenses.Model;
 using Desk.Licenses.Model.Checked;
 using MachineIdSource;
-using Messages;
+using rqx1SuxGdr8eSQDg28L;
 using NullLogging;
 using PropertyNames;
 using PreCheckLicenseCheckedResponsePreCheckLicenseCheckedResult = Desk.Licenses.Model.Checked.PreCheckLicenseCheckedResponsePreCheckLicenseCheckedResult;
@@ -195,12 +195,12 @@ namespace Desk.Licenses.Base
 			PreCheckLicenseCheckedResponsePreCheckLicenseCheckedResult val = new LicenseServiceClient(ResolveMachineId(), ProductName, GetLogger()).PreCheckLicenseKey(licenseKey);
 			if (val == null)
 			{
-				return new License(-1, Messages.Resources.LicenseActivationNotSuccessful);
+				return new License(-1, Messages.LicenseActivationNotSuccessful);
 			}
 			if (!val.Success)
 			{
 				int? errorCode = val.ErrorCode;
-				return new License(errorCode ?? (-1), Messages.Resources.LicenseActivationNotSuccessful);
+				return new License(errorCode ?? (-1), Messages.LicenseActivationNotSuccessful);
 			}
 			new LicenseData
 			{
@@ -268,7 +268,7 @@ namespace Desk.Licenses.Base
 		{
 			if (GetSerialNumberInvalid())
 			{
-				return new License(-1, Messages.Resources.X0SerialNumberIsInvalid);
+				return new License(-1, Messages.X0SerialNumberIsInvalid);
 			}
 			LogDebug(StringTable.GetString(847406987 ^ 847408813));
 			try
@@ -330,7 +330,7 @@ namespace Desk.Licenses.Base
 				LogError(StringTable.GetString(1880271202 ^ 1880269594));
 				license.Valid = false;
 				license.ErrorCode = 1;
-				license.ErrorMessage = Messages.Resources.LicenseFileCouldNotBeLoaded;
+				license.ErrorMessage = Messages.LicenseFileCouldNotBeLoaded;
 				return license;
 			}
 			if (string.IsNullOrWhiteSpace(licenseData.Value5) || licenseData.Value5 != ProductName)
@@ -363,16 +363,16 @@ namespace Desk.Licenses.Base
 					}
 					else
 					{
-						LogError(Messages.Resources.ServerError);
-						throw new Exception(Messages.Resources.ServerError);
+						LogError(Messages.ServerError);
+						throw new Exception(Messages.ServerError);
 					}
 				}
 				catch (Exception)
 				{
 					license.Valid = false;
 					license.ErrorCode = 10;
-					license.ErrorMessage = Messages.Resources.SystemIDDerLizenzdateiPasstNichtZumAktuell;
-					LogError(Messages.Resources.SystemIDDerLizenzdateiPasstNichtZumAktuell);
+					license.ErrorMessage = Messages.SystemIDDerLizenzdateiPasstNichtZumAktuell;
+					LogError(Messages.SystemIDDerLizenzdateiPasstNichtZumAktuell);
 				}
 				LogDebug(StringTable.GetString(-433361588 ^ -433362274));
 				return license;
@@ -388,8 +388,8 @@ namespace Desk.Licenses.Base
 				{
 					license.Valid = false;
 					license.ErrorCode = 11;
-					license.ErrorMessage = Messages.Resources.SystemIDDerLizenzdateiPasstNichtZumAktuell;
-					LogError(Messages.Resources.SystemIDDerLizenzdateiPasstNichtZumAktuell);
+					license.ErrorMessage = Messages.SystemIDDerLizenzdateiPasstNichtZumAktuell;
+					LogError(Messages.SystemIDDerLizenzdateiPasstNichtZumAktuell);
 					return license;
 				}
 			}
@@ -425,8 +425,8 @@ namespace Desk.Licenses.Base
 					}
 					else
 					{
-						LogError(Messages.Resources.ServerError);
-						throw new Exception(Messages.Resources.ServerError);
+						LogError(Messages.ServerError);
+						throw new Exception(Messages.ServerError);
 					}
 				}
 				else if (licenseData.Value135 && licenseData.Value12.HasValue && licenseData.Value12.Value.Date < DateTime.Now.Date)
@@ -434,7 +434,7 @@ namespace Desk.Licenses.Base
 					LogDebug(StringTable.GetString(-1951835446 ^ -1951837888));
 					license.ExpiriDate = licenseData.Value12.Value;
 					license.ErrorCode = 104;
-					license.ErrorMessage = Messages.Resources.DemoLizenzSchlüsselIstAbgelaufen;
+					license.ErrorMessage = Messages.DemoLizenzSchlüsselIstAbgelaufen;
 					license.Valid = false;
 					LogObjectProperties(license);
 				}

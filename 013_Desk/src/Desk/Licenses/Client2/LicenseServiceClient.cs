@@ -24,14 +24,14 @@ namespace Desk.Licenses.Client2
 
         public LicenseServiceClient(string oneClickCode, ILogWrapper log)
         {
-            _serviceUrl = "http://licenses.example:6016/sv/wse/register.asmx";
+            _serviceUrl = Properties.Settings.Default.LicenseServiceUrl;
             _oneClickCode = oneClickCode;
             _log = log;
         }
 
         public LicenseServiceClient(string machineId, string oneClickCode, ILogWrapper log)
         {
-            _serviceUrl = "http://licenses.example:6016/sv/wse/register.asmx";
+            _serviceUrl = Properties.Settings.Default.LicenseServiceUrl;
             _machineId = machineId;
             _oneClickCode = oneClickCode;
             _log = log;
@@ -44,7 +44,7 @@ namespace Desk.Licenses.Client2
             if (string.IsNullOrWhiteSpace(_machineId))
             {
                 using var uniqueCode = new MachineIdReader();
-                _machineId = uniqueCode.ReadId();
+                _machineId = uniqueCode.ReadMachineId();
             }
 
             LogDebug("Id: " + _machineId);

@@ -93,19 +93,19 @@ namespace Desk.Licenses.Model
             {
                 if (this.ErrorCode == 100)
                 {
-                    this.ErrorMessage = strings.Unknown;
+                    this.ErrorMessage = rqx1SuxGdr8eSQDg28L.Messages.Unknown;
                     return;
                 }
 
                 if (this.ErrorCode == 104)
                 {
-                    this.ErrorMessage = strings.DemoLizenzSchlüsselIstAbgelaufen;
+                    this.ErrorMessage = rqx1SuxGdr8eSQDg28L.Messages.DemoLizenzSchlüsselIstAbgelaufen;
                     return;
                 }
 
                 if (this.ErrorCode > 100)
                 {
-                    this.ErrorMessage = string.Format(strings.X0SerialNumberIsInvalid, ErrorCode);
+                    this.ErrorMessage = string.Format(rqx1SuxGdr8eSQDg28L.Messages.X0SerialNumberIsInvalid, ErrorCode);
                     return;
                 }
             }

@@ -11,5 +11,15 @@ namespace Desk.Licenses.Properties {
         {
             get { return defaultInstance; }
         }
+
+        /// <summary>
+        /// Address of the licence service that Client2.LicenseServiceClient posts to.
+        /// </summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://licenses.example:6016/sv/wse/register.asmx")]
+        public string LicenseServiceUrl
+        {
+            get { return ((string)(this["LicenseServiceUrl"])); }
+        }
     }
 }

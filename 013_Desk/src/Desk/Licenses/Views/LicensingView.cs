@@ -162,8 +162,8 @@ namespace Desk.Licenses.Views
         /// </summary>
         private void InitializeStrings()
             {
-            btnOk.Text = DeskLicenseRes.LookupText(this.Name + "." + btnOk.Name, btnOk.Text);
-            this.Text = DeskLicenseRes.LookupText(this.Name, this.Text);
+            btnOk.Text = Messages.LookupText(this.Name + "." + btnOk.Name, btnOk.Text);
+            this.Text = Messages.LookupText(this.Name, this.Text);
             }
 
         private void HandlePreCheckButtonClick(object sender, EventArgs e)
@@ -229,20 +229,20 @@ namespace Desk.Licenses.Views
                         // date gets no "valid until" line.
                         if (!_Check.ExpiriDate.HasValue)
                             {
-                            MessageBox.Show(DeskLicenseRes.LicenseActivationSuccessful + Environment.NewLine +
-                                            DeskLicenseRes.Customer + _Check.Customer + "/ " + _Check.Matchcode + Environment.NewLine +
-                                            DeskLicenseRes.Product + _productName + Environment.NewLine +
-                                            DeskLicenseRes.Type + (LicenseParser.ParseLicenseType(_Check.Type) == LicenseType.Develop ? "Development Licence!" : "Production Licence"),
-                                            DeskLicenseRes.Licensing, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            MessageBox.Show(Messages.LicenseActivationSuccessful + Environment.NewLine +
+                                            Messages.Customer + _Check.Customer + "/ " + _Check.Matchcode + Environment.NewLine +
+                                            Messages.Product + _productName + Environment.NewLine +
+                                            Messages.Type + (LicenseParser.ParseLicenseType(_Check.Type) == LicenseType.Develop ? "Development Licence!" : "Production Licence"),
+                                            Messages.Licensing, MessageBoxButtons.OK, MessageBoxIcon.Information);
                             }
                         else
                             {
-                            MessageBox.Show(DeskLicenseRes.LicenseActivationSuccessful + Environment.NewLine +
-                                            DeskLicenseRes.Customer + _Check.Customer + "/ " + _Check.Matchcode + Environment.NewLine +
-                                            DeskLicenseRes.Product + _productName + Environment.NewLine +
-                                            DeskLicenseRes.Type + (LicenseParser.ParseLicenseType(_Check.Type) == LicenseType.Develop ? "Development Licence!" : "Production Licence") + 
-                                            Environment.NewLine + DeskLicenseRes.LicenseIsValidUntil + _Check.ExpiriDate.Value.ToShortDateString(),
-                                            DeskLicenseRes.Licensing, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            MessageBox.Show(Messages.LicenseActivationSuccessful + Environment.NewLine +
+                                            Messages.Customer + _Check.Customer + "/ " + _Check.Matchcode + Environment.NewLine +
+                                            Messages.Product + _productName + Environment.NewLine +
+                                            Messages.Type + (LicenseParser.ParseLicenseType(_Check.Type) == LicenseType.Develop ? "Development Licence!" : "Production Licence") + 
+                                            Environment.NewLine + Messages.LicenseIsValidUntil + _Check.ExpiriDate.Value.ToShortDateString(),
+                                            Messages.Licensing, MessageBoxButtons.OK, MessageBoxIcon.Information);
                             }
 
                         // OK is set only on success, which closes the dialog when it is shown
@@ -252,14 +252,14 @@ namespace Desk.Licenses.Views
                         return;
                         }
 
-                    MessageBox.Show(DeskLicenseRes.LicenseActivationNotSuccessful,
-                        DeskLicenseRes.Licensing, MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                    MessageBox.Show(Messages.LicenseActivationNotSuccessful,
+                        Messages.Licensing, MessageBoxButtons.OK, MessageBoxIcon.Stop);
                     return;
                     }
 
                 WriteLogInfo("Pre-Checking failed with Response null");
-                MessageBox.Show(DeskLicenseRes.LicenseActivationNotSuccessful,
-                    DeskLicenseRes.Licensing, MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                MessageBox.Show(Messages.LicenseActivationNotSuccessful,
+                    Messages.Licensing, MessageBoxButtons.OK, MessageBoxIcon.Stop);
                 }
             finally
                 {

@@ -1,0 +1,11 @@
+namespace rqx1SuxGdr8eSQDg28L
+{
+    /// <summary>
+    /// The language whose table Messages reads first.
+    /// </summary>
+    internal enum LanguageFlag
+    {
+        Default,
+        Alternate
+    }
+}
