@@ -63,7 +63,7 @@ namespace Desk.Tests
 
             Assert.Equal(-1, result.StapelID);
             Assert.Contains(message, result.Info);
-            Assert.Equal(0, mandant.MainDevice.Lookup.GetInt16("COUNT(*)", "BRAVOVELBuchungsautomat", "1 = 1"));
+            Assert.Equal(0, SageDb.Stored(mandant));
         }
     }
 }

@@ -23,8 +23,6 @@ namespace Desk.Tests
                 Belegnummer = "B1", Buchungstext = "Zahlungseingang", Buchungsmemo = "memo", Attribut = 41, SitzungsName = "Test"
             };
 
-        private int Count(string sql) => mandant.MainDevice.ConnectionAdoNet.Lookup.GetInt16("COUNT(*)", "BRAVOVELBuchungsautomat", sql);
-
         [Fact]
         public void SaveAndLoadBookingsOfASession()
         {
@@ -62,7 +60,7 @@ namespace Desk.Tests
             Assert.Equal(new[] { 10m, 5m }, left.Select(b => b.Betrag));
             Assert.Equal("Währung CHF ist nicht angelegt", left[0].error);
             Assert.Contains("9999", left[1].error);
-            Assert.Equal(1, Count("Tan > 0"));
+            Assert.Equal(1, SageDb.Stored(mandant, "Tan > 0"));
             Assert.Equal("119", mandant.MainDevice.Lookup.GetString("Betrag", "KHKBuchungsjournal", "KtoHaben = 'D10000'"));
         }
 
@@ -92,8 +90,8 @@ namespace Desk.Tests
 
             ClearingBuchungsautomat.LoescheSitzungBySitzungsID(sitzung);
 
-            Assert.Equal(1, Count("Sitzung = " + sitzung));
-            Assert.Equal(1, Count("Sitzung = " + sitzung + " AND Tan > 0"));
+            Assert.Equal(1, SageDb.Stored(mandant, "Sitzung = " + sitzung));
+            Assert.Equal(1, SageDb.Stored(mandant, "Sitzung = " + sitzung + " AND Tan > 0"));
             Assert.Null(mandant.MainDevice.Lookup.GetString("Sitzung", "BRAVOVELClearingSitzungen", "Sitzung = " + sitzung));
             Assert.Null(mandant.MainDevice.Lookup.GetString("Zeile", "BRAVOVELClearing", "Sitzung = " + sitzung));
         }

@@ -18,9 +18,7 @@ namespace Desk.Tests
     public class DefinitionPlugInTests
     {
         private readonly Mandant mandant = SageDb.Open();
-        private static readonly string Definition = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "examples", "definition.json"));
-
-        private int Stored => mandant.MainDevice.Lookup.GetInt16("COUNT(*)", "BRAVOVELBuchungsautomat", "1 = 1");
+        private static readonly string Definition = SageDb.Example("definition.json");
 
         private static IDeskPlugIn Create(string example) =>
             example == "limango" ? new LimangoPlugIn() : example == "mollie" ? new Mollie() : example == "mytoys" ? new MyToysPlugIn()
@@ -64,7 +62,7 @@ namespace Desk.Tests
             var result = SageDb.Import(Create(example), example, "report.csv", changes: new Newtonsoft.Json.Linq.JObject { [setting] = value }, definition: Definition);
             Assert.Equal(-1, result.StapelID);
             Assert.Contains(message, result.Info);
-            Assert.Equal(0, Stored);
+            Assert.Equal(0, SageDb.Stored(mandant));
         }
 
         [Fact]
@@ -108,7 +106,7 @@ namespace Desk.Tests
         {
             var result = SageDb.ImportFile(new Cdiscount(), "cdiscount", Workbook());
             Assert.True(result.StapelID > 0);
-            Assert.Equal(0, Stored);
+            Assert.Equal(0, SageDb.Stored(mandant));
         }
     }
 }

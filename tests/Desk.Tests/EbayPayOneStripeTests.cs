@@ -13,8 +13,6 @@ namespace Desk.Tests
     {
         private readonly Mandant mandant = SageDb.Open();
 
-        private int Stored => mandant.MainDevice.Lookup.GetInt16("COUNT(*)", "BRAVOVELBuchungsautomat", "1 = 1");
-
         private static void AssertBookings(ParseImportFileResult result, string[] haben, int[] attribute, decimal[] betraege)
         {
             Assert.Null(result.Exception);
@@ -39,18 +37,18 @@ namespace Desk.Tests
         [Fact]
         public void EbayWithImportDefinition()
         {
-            string definition = File.ReadAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "examples", "ebay", "definition.json"));
+            string definition = SageDb.Example("ebay", "definition.json");
             AssertBookings(SageDb.Import(new Ebay(), "ebay", "report.csv", definition: definition), EbayHaben, EbayAttribute, EbayBetraege);
         }
 
         [Fact]
         public void EbayOtherHeaderIsRefused()
         {
-            string report = File.ReadAllText(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "examples", "ebay", "report.csv")).Replace("Typ;Bestellnummer", "Art;Bestellnummer");
+            string report = SageDb.Example("ebay", "report.csv").Replace("Typ;Bestellnummer", "Art;Bestellnummer");
             var result = SageDb.Import(new Ebay(), "ebay", "report.csv", report);
             Assert.Equal(-1, result.StapelID);
             Assert.StartsWith("Fehlerhaftes Dateiformat", result.Info);
-            Assert.Equal(0, Stored);
+            Assert.Equal(0, SageDb.Stored(mandant));
         }
 
         [Fact]
@@ -67,7 +65,7 @@ namespace Desk.Tests
         {
             var result = SageDb.Import(new PayOne(), "payone", "products.csv", "date;aid;name\n15.03.2026;1;x\n");
             Assert.Equal(-1, result.StapelID);
-            Assert.Equal(0, Stored);
+            Assert.Equal(0, SageDb.Stored(mandant));
         }
 
         [Fact]
@@ -90,7 +88,7 @@ namespace Desk.Tests
             var result = SageDb.Import(plugin, example, report, changes: new Newtonsoft.Json.Linq.JObject { [setting] = "0815" });
             Assert.Equal(-1, result.StapelID);
             Assert.Contains("Sachkonto 0815 existiert nicht", result.Info);
-            Assert.Equal(0, Stored);
+            Assert.Equal(0, SageDb.Stored(mandant));
         }
 
         private static int ClearingBasicSitzung() => Desk.Buchungsimport.ClearingBasic.ClearingBuchungsautomat.Sitzung;

@@ -34,14 +34,14 @@ namespace Desk.Tests
         public static ParseImportFileResult Import(IDeskPlugIn plugin, string example, string report, string content = null,
             object changes = null, string definition = null, string field = "WSBestellNr")
         {
-            content = content ?? File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "examples", example, report));
+            content = content ?? Example(example, report);
             return ImportFile(plugin, example, Temp(report, content), changes, definition, field);
         }
 
         public static ParseImportFileResult ImportFile(IDeskPlugIn plugin, string example, string file,
             object changes = null, string definition = null, string field = "WSBestellNr")
         {
-            var settings = JObject.Parse(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "examples", example, "settings.json")));
+            var settings = JObject.Parse(Example(example, "settings.json"));
             if (changes != null) settings.Merge(JObject.FromObject(changes));
             plugin.Settings = settings.ToObject(plugin.SettingsType);
             plugin.TransactionIDFieldName = field;
@@ -51,6 +51,14 @@ namespace Desk.Tests
         }
 
         public static string LastFile { get; private set; }
+
+        /// <summary>A file of examples/ImportHost as copied beside the tests.</summary>
+        public static string Example(params string[] path) =>
+            File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "examples", Path.Combine(path)));
+
+        /// <summary>The bookings stored in the holding table that the condition selects.</summary>
+        public static int Stored(Mandant mandant, string where = "1 = 1") =>
+            mandant.MainDevice.Lookup.GetInt16("COUNT(*)", "BRAVOVELBuchungsautomat", where);
 
         public static List<BuchungsTransferObject> Rows(int sitzung) => ClearingBuchungsautomat.LoadeBuchungenBySitzungsID(sitzung);
 
