@@ -223,7 +223,6 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                     return new ParseImportFileResult(-1, null, Meldung);
                 }
                 //Ab hier kommt eine Zeile aus dem Amazon Report in die foreach-Schleife
-                BuchungsTransferObject Buchung = new BuchungsTransferObject();
 				bool ret = false;
 
                 // The currency of the first record is used for every booking in the file. An empty
@@ -236,6 +235,7 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                 foreach (DataAmazon line in records)
                 {
                     Logger.LogInformation("Verarbeite OrderID: " + line.orderid, null);
+                    BuchungsTransferObject Buchung = new BuchungsTransferObject();
 					DateTime outParam = new DateTime();
                     // A line whose posted date does not parse with the current culture is skipped
                     // without any booking, not even a clearing booking. Convert.ToDateTime in the

@@ -331,7 +331,8 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
                 ClearingBuchungsautomat.Init(sourceLine, Filename, Name, settings.SitzungName);
                 if (!isPayout)
                 {
-                    BucheProductFile(_Products);
+                    if (!BucheProductFile(_Products, out message))
+                        return new ParseImportFileResult(-1, null, message);
                 }
                 else
                 {
@@ -344,12 +345,12 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
                     {
                         return new ParseImportFileResult(-1, null, message2);
                     }
-                    BuchungsTransferObject Buchung = new BuchungsTransferObject();
                     bool bRet = false;
                     bool isValid = false;
 
                     foreach (DataPayOnePayout line in _Daten)
                     {
+                        BuchungsTransferObject Buchung = new BuchungsTransferObject();
                         bRet = false;
                         isValid = false;
                         DateTime Datum;
@@ -437,10 +438,9 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
         /// A rejected period returns false and books nothing. Otherwise every row with a parseable
         /// date produces at least one booking.
         /// </summary>
-        private bool BucheProductFile(List<DataPayOneProducts> Products)
+        private bool BucheProductFile(List<DataPayOneProducts> Products, out string message)
         {
             List<string> Perioden = Products.Select(c => c._date).Distinct().ToList();
-            string message;
             if (!BasicTools.checkPerioden(Perioden, out message))
             {
                 return false;

@@ -21,17 +21,21 @@ namespace Desk.Tests
                 + Line("15.03.2026", "302-1111111-1111111", "Order", "ItemPrice", "Principal", "100,00")
                 + Line("16.03.2026", "302-1111111-1111111", "Refund", "ItemPrice", "Principal", "-10,00")
                 + Line("16.03.2026", "302-1111111-1111111", "Order", "ItemFees", "Commission", "-15,00")
+                + Line("16.03.2026", "111-2222222-3333333", "Order", "ItemPrice", "Principal", "12,34")
                 + Line("17.03.2026", "", "Reserve", "x", "Current Reserve Amount", "-5,00")
                 + Line("17.03.2026", "", "Mystery", "x", "y", "7,50");
             var result = SageDb.Import(new Amazon(), "amazon", "report.txt", report);
 
             Assert.Null(result.Exception);
             var rows = SageDb.Rows(result.StapelID);
-            Assert.Equal(new[] { "D10000", "D10000", "4970", "1590" }, rows.Select(r => r.KontoHaben));
-            Assert.Equal(new[] { 41, 41, 295433, 521 }, rows.Select(r => r.Attribut));
-            Assert.Equal(new[] { "Zahlungseingang", "Rückerstattung", "Commission", "Unbekannte Satzart" }, rows.Select(r => r.Buchungstext));
-            Assert.Equal(new[] { 100m, -10m, -15m, 7.5m }, rows.Select(r => r.Betrag));
+            Assert.Equal(new[] { "D10000", "D10000", "4970", "1590", "1590" }, rows.Select(r => r.KontoHaben));
+            Assert.Equal(new[] { 41, 41, 295433, 521, 521 }, rows.Select(r => r.Attribut));
+            Assert.Equal(new[] { "Zahlungseingang", "Rückerstattung", "Commission", "Zahlungseingang", "Unbekannte Satzart" }, rows.Select(r => r.Buchungstext));
+            Assert.Equal(new[] { 100m, -10m, -15m, 12.34m, 7.5m }, rows.Select(r => r.Betrag));
             Assert.Equal("500001", rows[0].OPNummer);
+            Assert.Equal(1, rows[0].Adresse);
+            Assert.True(string.IsNullOrEmpty(rows[3].OPNummer));
+            Assert.Equal(0, rows[3].Adresse);
             Assert.Equal(1, rows[0].KontoHabenTyp);
             Assert.Equal("9", rows[2].Steuercode);
             Assert.Equal("VH", rows[2].Steuerart);

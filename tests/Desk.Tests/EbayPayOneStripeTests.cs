@@ -58,14 +58,22 @@ namespace Desk.Tests
             Assert.Equal("9", SageDb.Rows(ClearingBasicSitzung())[0].Steuercode);
             AssertBookings(SageDb.Import(new PayOne(), "payone", "PAYONE_PAYOUT.csv", field: "VKWSWebZahlungTransID"),
                 new[] { "D10000", "1590", "1590", "1590" }, new[] { 41, 521, 521, 521 }, new[] { 100m, -20m, -80m, 1m });
+            var payout = SageDb.Rows(ClearingBasicSitzung());
+            Assert.Equal(1, payout[0].Adresse);
+            Assert.True(string.IsNullOrEmpty(payout[1].OPNummer));
+            Assert.Equal(0, payout[1].Adresse);
         }
 
-        [Fact]
-        public void PayOneProductFileWithOtherHeaderIsRefused()
+        [Theory]
+        [InlineData("date;aid;name\n15.03.2026;1;x\n", "Fehlerhaftes Dateiformat")]
+        [InlineData("date;aid;product_name;event;single_price;external_ref;description\n15.11.2025;1;x;fee;-0,35;pay_4711;x\n", "Periode gesperrt")]
+        public void PayOneProductFileIsRefused(string content, string message)
         {
-            var result = SageDb.Import(new PayOne(), "payone", "products.csv", "date;aid;name\n15.03.2026;1;x\n");
+            var result = SageDb.Import(new PayOne(), "payone", "products.csv", content);
             Assert.Equal(-1, result.StapelID);
+            Assert.StartsWith(message, result.Info);
             Assert.Equal(0, SageDb.Stored(mandant));
+            Assert.True(File.Exists(SageDb.LastFile));
         }
 
         [Fact]
