@@ -1,5 +1,8 @@
 using System;
+using System.Drawing;
 using System.Linq;
+using System.Windows.Forms;
+using Desk.Licenses.Controls;
 using Desk.Licenses.Contracts;
 using Desk.Licenses.Provider;
 
@@ -37,9 +40,21 @@ namespace LicenseCheck
             string key = Option("--key");
             string dir = Option("--dir");
             bool framework = list.Remove("--framework");
+            if (list.Remove("--guid"))
+            {
+                // Shows the key box alone, without any licence check.
+                var box = new GuidTextBox { Location = new Point(12, 12) };
+                var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(12, 40) };
+                var form = new Form { Text = "GuidTextBox", AcceptButton = ok, ClientSize = new Size(268, 72) };
+                form.Controls.AddRange(new Control[] { box, ok });
+                form.FormClosing += (s, e) => form.ActiveControl = ok;
+                form.ShowDialog();
+                Console.WriteLine("GUID: {0} {1}", box.GUID?.ToString() ?? "none", box.IsValid ? "valid" : "not valid");
+                return box.IsValid ? 0 : 1;
+            }
             if (list.Count != 1)
             {
-                Console.Error.WriteLine("LicenseCheck PRODUCT [--framework] [--key KEY] [--dir DIR]");
+                Console.Error.WriteLine("LicenseCheck PRODUCT [--framework] [--key KEY] [--dir DIR] | LicenseCheck --guid");
                 return 2;
             }
 
@@ -52,9 +67,9 @@ namespace LicenseCheck
             Console.WriteLine("Count: {0}", provider.GetCurrentCount());
             Console.WriteLine("Value: '{0}'", provider.GetValue("Wert"));
             provider.AddCount(1);
-            Console.WriteLine("AddCount(1) sent");
+            Console.WriteLine("AddCount(1) called");
             provider.SetValue("Wert", "1");
-            Console.WriteLine("SetValue(Wert, 1) sent");
+            Console.WriteLine("SetValue(Wert, 1) called");
             return license != null && license.Valid ? 0 : 1;
         }
     }
