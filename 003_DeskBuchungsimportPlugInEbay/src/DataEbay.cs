@@ -121,8 +121,8 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
         public string Gebuehr_fuer_unterdurchschnittlichen_Servicestatus { get; set; }
 
         /// <summary>
-        /// Written with "ue" while other headers here use umlauts. The Name must follow the
-        /// spelling the report actually uses, not the style of the neighbouring columns.
+        /// Written with the umlaut, as in _HEADER. The Name must follow the spelling the report
+        /// actually uses, not the spelling of the property.
         /// </summary>
         [CsvColumnAttribute(Name = "Internationale Gebühr")]
         public string Internationale_Gebuehr { get; set; }

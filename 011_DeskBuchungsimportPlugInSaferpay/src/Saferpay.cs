@@ -91,7 +91,7 @@ namespace Desk.Buchungsimport.PlugIn.Saferpay
             sachkonten.Add(settings.SachkontoKlaerung);
 
 
-            // The validator reports problems through the ref string, so emptiness of error decides
+            // The validator reports problems through the out string, so emptiness of error decides
             // the abort. It runs before the file is opened.
             SachkontenValidator.exists(sachkonten, out error);
             if (!string.IsNullOrEmpty(error))
