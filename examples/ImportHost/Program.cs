@@ -76,7 +76,7 @@ namespace ImportHost
                     foreach (var b in buchungen)
                     {
                         var loaded = list[0] == "post" ? ClearingBuchungsautomat.LoadBuchungsautomat(b.ID) : b;
-                        string tan = mandant.MainDevice.Lookup.GetString("Tan", "BRAVOVELBuchungsautomat", "ID = " + b.ID);
+                        string tan = mandant.MainDevice.Lookup.GetString("Tan", "BRAVOVELBuchungsautomat", "ID = @p0", b.ID);
                         Console.WriteLine("{0}\t{1:d}\t{2} {3}\t{4} -> {5}\t{6}\t{7}\tTan {8}\t{9}", b.ID, b.Belegdatum, b.Betrag, b.WKZ, b.KontoSoll, b.KontoHaben,
                             b.Attribut, b.Buchungstext, tan, loaded.error?.Trim());
                     }

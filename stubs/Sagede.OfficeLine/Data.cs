@@ -77,7 +77,7 @@ namespace Sagede.OfficeLine.Data
         public DateTime GetDateTime(string name) => As(Value(name), v => v is DateTime d ? d : DateTime.Parse(Convert.ToString(v, CultureInfo.InvariantCulture), CultureInfo.InvariantCulture));
     }
 
-    /// <summary>Reads one field of the first row that a condition selects.</summary>
+    /// <summary>Reads one field of the first row that a condition selects; its values are bound as @p0, @p1, …</summary>
     public class Lookup
     {
         private readonly ConnectionAdoNet connection;
@@ -87,15 +87,15 @@ namespace Sagede.OfficeLine.Data
             this.connection = connection;
         }
 
-        private T Get<T>(string field, string table, string where, Func<DataReader, T> read)
+        private T Get<T>(string field, string table, string where, object[] parameters, Func<DataReader, T> read)
         {
-            using (var reader = connection.ExecuteReader("SELECT " + field + " AS Wert FROM " + table + " WHERE " + where))
+            using (var reader = connection.ExecuteReader("SELECT " + field + " AS Wert FROM " + table + " WHERE " + where, parameters))
                 return reader.Read() ? read(reader) : default(T);
         }
 
-        public string GetString(string field, string table, string where) => Get(field, table, where, r => r.GetString("Wert"));
-        public short GetInt16(string field, string table, string where) => Get(field, table, where, r => r.GetInt16("Wert"));
-        public decimal GetDecimal(string field, string table, string where) => Get(field, table, where, r => r.GetDecimal("Wert"));
+        public string GetString(string field, string table, string where, params object[] parameters) => Get(field, table, where, parameters, r => r.GetString("Wert"));
+        public short GetInt16(string field, string table, string where, params object[] parameters) => Get(field, table, where, parameters, r => r.GetInt16("Wert"));
+        public decimal GetDecimal(string field, string table, string where, params object[] parameters) => Get(field, table, where, parameters, r => r.GetDecimal("Wert"));
     }
 
     public class Device

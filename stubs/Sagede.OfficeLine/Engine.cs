@@ -91,10 +91,10 @@ CREATE TABLE IF NOT EXISTS KHKSitzungen (Mandant SMALLINT, Sitzung INTEGER, Peri
         public AccountingYearInfo GetAccountingYearInfo(DateTime datum) => new AccountingYearInfo { Jahr = datum.Year };
 
         public bool PeriodeExist(DateTime datum) =>
-            mandant.MainDevice.Lookup.GetString("Periode", "KHKPerioden", $"Mandant = {mandant.Id} AND Periode = {(int)Date2Periode(datum)}") != null;
+            mandant.MainDevice.Lookup.GetString("Periode", "KHKPerioden", "Mandant = @p0 AND Periode = @p1", mandant.Id, (int)Date2Periode(datum)) != null;
 
         public bool IsPeriodeLocked(int periode) =>
-            mandant.MainDevice.Lookup.GetInt16("Gesperrt", "KHKPerioden", $"Mandant = {mandant.Id} AND Periode = {periode}") != 0;
+            mandant.MainDevice.Lookup.GetInt16("Gesperrt", "KHKPerioden", "Mandant = @p0 AND Periode = @p1", mandant.Id, periode) != 0;
     }
 
     public class PeriodenManager
@@ -129,8 +129,8 @@ CREATE TABLE IF NOT EXISTS KHKSitzungen (Mandant SMALLINT, Sitzung INTEGER, Peri
         public Konto GetKonto(string kontonummer, short typ) => new Konto { Kontonummer = kontonummer, Kontotyp = typ };
 
         public bool Exists(Konto konto) => konto?.Kontonummer != null && (konto.Kontotyp == 3
-            ? mandant.MainDevice.Lookup.GetString("SaKto", "KHKSachkonten", $"Mandant = {mandant.Id} AND SaKto = '{konto.Kontonummer.Replace("'", "''")}'")
-            : mandant.MainDevice.Lookup.GetString("Kto", "KHKKontokorrent", $"Mandant = {mandant.Id} AND Kto = '{konto.Kontonummer.Replace("'", "''")}'")) != null;
+            ? mandant.MainDevice.Lookup.GetString("SaKto", "KHKSachkonten", "Mandant = @p0 AND SaKto = @p1", mandant.Id, konto.Kontonummer)
+            : mandant.MainDevice.Lookup.GetString("Kto", "KHKKontokorrent", "Mandant = @p0 AND Kto = @p1", mandant.Id, konto.Kontonummer)) != null;
     }
 
     public class Waehrung
@@ -147,7 +147,7 @@ CREATE TABLE IF NOT EXISTS KHKSitzungen (Mandant SMALLINT, Sitzung INTEGER, Peri
 
         /// <summary>Units of this currency for one unit of the home currency; 0 when none is kept.</summary>
         public decimal GetRate(short mandantId, int periode) =>
-            mandant.MainDevice.Lookup.GetDecimal("Kurs", "KHKWaehrungskurse", $"Mandant = {mandantId} AND Wkz = '{Wkz.Replace("'", "''")}' AND Periode = {periode}");
+            mandant.MainDevice.Lookup.GetDecimal("Kurs", "KHKWaehrungskurse", "Mandant = @p0 AND Wkz = @p1 AND Periode = @p2", mandantId, Wkz, periode);
     }
 
     public class Waehrungen
@@ -160,7 +160,7 @@ CREATE TABLE IF NOT EXISTS KHKSitzungen (Mandant SMALLINT, Sitzung INTEGER, Peri
         }
 
         public bool Contains(string wkz) =>
-            wkz != null && mandant.MainDevice.Lookup.GetString("Wkz", "KHKWaehrungen", $"Mandant = {mandant.Id} AND Wkz = '{wkz.Replace("'", "''")}'") != null;
+            wkz != null && mandant.MainDevice.Lookup.GetString("Wkz", "KHKWaehrungen", "Mandant = @p0 AND Wkz = @p1", mandant.Id, wkz) != null;
     }
 
     public class WaehrungsManager
@@ -176,7 +176,7 @@ CREATE TABLE IF NOT EXISTS KHKSitzungen (Mandant SMALLINT, Sitzung INTEGER, Peri
         public Waehrungen Waehrungen { get; }
 
         public bool IsFremdwaehrung(string wkz, int periode) =>
-            mandant.MainDevice.Lookup.GetInt16("Eigenwaehrung", "KHKWaehrungen", $"Mandant = {mandant.Id} AND Wkz = '{wkz.Replace("'", "''")}'") == 0;
+            mandant.MainDevice.Lookup.GetInt16("Eigenwaehrung", "KHKWaehrungen", "Mandant = @p0 AND Wkz = @p1", mandant.Id, wkz) == 0;
 
         public Waehrung GetWaehrung(string wkz) => new Waehrung(mandant, wkz);
 

@@ -41,7 +41,7 @@ namespace Desk.Tests
             Assert.Equal("Test", loaded[0].SitzungsName);
             var one = ClearingBuchungsautomat.LoadBuchungsautomat(loaded[1].ID);
             Assert.Equal("1590", one.KontoHaben);
-            Assert.Equal("roh;zeile", mandant.MainDevice.ConnectionAdoNet.Lookup.GetString("Zeile", "BRAVOVELClearing", "ReferenzID = " + loaded[0].ID));
+            Assert.Equal("roh;zeile", mandant.MainDevice.ConnectionAdoNet.Lookup.GetString("Zeile", "BRAVOVELClearing", "ReferenzID = @p0", loaded[0].ID));
             Assert.Null(ClearingBuchungsautomat.LoadBuchungsautomat(9999));
         }
 
@@ -90,10 +90,10 @@ namespace Desk.Tests
 
             ClearingBuchungsautomat.LoescheSitzungBySitzungsID(sitzung);
 
-            Assert.Equal(1, SageDb.Stored(mandant, "Sitzung = " + sitzung));
-            Assert.Equal(1, SageDb.Stored(mandant, "Sitzung = " + sitzung + " AND Tan > 0"));
-            Assert.Null(mandant.MainDevice.Lookup.GetString("Sitzung", "BRAVOVELClearingSitzungen", "Sitzung = " + sitzung));
-            Assert.Null(mandant.MainDevice.Lookup.GetString("Zeile", "BRAVOVELClearing", "Sitzung = " + sitzung));
+            Assert.Equal(1, SageDb.Stored(mandant, "Sitzung = @p0", sitzung));
+            Assert.Equal(1, SageDb.Stored(mandant, "Sitzung = @p0 AND Tan > 0", sitzung));
+            Assert.Null(mandant.MainDevice.Lookup.GetString("Sitzung", "BRAVOVELClearingSitzungen", "Sitzung = @p0", sitzung));
+            Assert.Null(mandant.MainDevice.Lookup.GetString("Zeile", "BRAVOVELClearing", "Sitzung = @p0", sitzung));
         }
 
         [Fact]

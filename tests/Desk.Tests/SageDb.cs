@@ -57,8 +57,8 @@ namespace Desk.Tests
             File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "examples", Path.Combine(path)));
 
         /// <summary>The bookings stored in the holding table that the condition selects.</summary>
-        public static int Stored(Mandant mandant, string where = "1 = 1") =>
-            mandant.MainDevice.Lookup.GetInt16("COUNT(*)", "BRAVOVELBuchungsautomat", where);
+        public static int Stored(Mandant mandant, string where = "1 = 1", params object[] parameters) =>
+            mandant.MainDevice.Lookup.GetInt16("COUNT(*)", "BRAVOVELBuchungsautomat", where, parameters);
 
         public static List<BuchungsTransferObject> Rows(int sitzung) => ClearingBuchungsautomat.LoadeBuchungenBySitzungsID(sitzung);
 
