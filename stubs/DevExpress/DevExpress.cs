@@ -133,13 +133,11 @@ namespace DevExpress.XtraEditors
         public void EndInit() { }
     }
 
+    /// <summary>The stand-in does not mask input, so the settings are not kept.</summary>
     public class MaskSettings
     {
-        private readonly Dictionary<string, object> values = new Dictionary<string, object>();
-
         public void Set(string name, object value)
         {
-            values[name] = value;
         }
     }
 

@@ -117,7 +117,7 @@ namespace Desk.Tests
             var read = LicenseData.FromFile(file);
             Assert.Equal(new object[] { 1, "key", "other machine", "Test", new DateTime(2026, 3, 1), (DateTime?)new DateTime(2027, 1, 1), "A,B", true },
                 new object[] { read.Value0, read.Value3, read.Value4, read.Value5, read.Value8, read.Value12, read.Value14, read.Value135 });
-            Assert.NotEqual(File.ReadAllBytes(file)[0], (byte)'<');
+            Assert.NotEqual((byte)'<', File.ReadAllBytes(file)[0]);
             Assert.Null(LicenseData.FromFile(Path.Combine(dir, "missing")));
         }
 
