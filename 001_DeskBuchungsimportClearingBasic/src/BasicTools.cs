@@ -131,12 +131,17 @@ namespace Desk.Buchungsimport.ClearingBasic
 
         public static bool PeriodenInEinemGJ(List<string> DatumListe)
         {
+            AccountingYearInfo erstesGJ = null;
             foreach (var datum in DatumListe)
             {
-                // The fiscal-year info is fetched but never compared, so the result depends only
-                // on whether each period exists.
+                // Every date must lie in an existing period of the same fiscal year as the first.
                 AccountingYearInfo gjinfo = _mandant.PeriodenManager.Perioden.GetAccountingYearInfo(ConvertDatum(datum).ToDateTime());
                 if (!(_mandant.PeriodenManager.Perioden.PeriodeExist(ConvertDatum(datum).ToDateTime())))
+                {
+                    return false;
+                }
+                erstesGJ = erstesGJ ?? gjinfo;
+                if (gjinfo.Jahr != erstesGJ.Jahr)
                 {
                     return false;
                 }
@@ -251,7 +256,7 @@ namespace Desk.Buchungsimport.ClearingBasic
                 // 50.00 paid gives 69.00.
                 string sql = "SELECT SRechnung - SZahlung AS OPBetrag FROM KHKOPHauptsatz ";
                 sql = sql + string.Format("WHERE Mandant = {0} AND Tan = {1}", _mandant.Id, FibuTan);
-                var reader = _mandant.MainDevice.ConnectionAdoNet.ExecuteReader(sql);
+                using (var reader = _mandant.MainDevice.ConnectionAdoNet.ExecuteReader(sql))
                 // Returns 0 if no open item matches the Tan; on an exception it also returns 0, so
                 // 0 alone does not show which case occurred.
                 if (reader.Read())
@@ -280,7 +285,7 @@ namespace Desk.Buchungsimport.ClearingBasic
 
                 string sql = "SELECT OpNr FROM KHKBuchungserfassungOP";
                 sql = sql + string.Format(" WHERE Mandant = {0} AND Tan = {1}", _mandant.Id, FibuTan);
-                var reader = _mandant.MainDevice.ConnectionAdoNet.ExecuteReader(sql);
+                using (var reader = _mandant.MainDevice.ConnectionAdoNet.ExecuteReader(sql))
                 // Only the first matching row is read; if no row matches, an empty string is
                 // returned.
                 if (reader.Read())
@@ -307,7 +312,7 @@ namespace Desk.Buchungsimport.ClearingBasic
                 string wkz = string.Empty;
                 string sql = "SELECT Buchungswaehrung FROM KHKBuchungserfassung";
                 sql = sql + string.Format(" WHERE Mandant = {0} AND Tan = {1}", _mandant.Id, FibuTan);
-                var reader = _mandant.MainDevice.ConnectionAdoNet.ExecuteReader(sql);
+                using (var reader = _mandant.MainDevice.ConnectionAdoNet.ExecuteReader(sql))
                 // An empty result means either no matching booking entry or a failed query.
                 if (reader.Read())
                 {
@@ -363,7 +368,7 @@ namespace Desk.Buchungsimport.ClearingBasic
 
                 var belegInfo = new ClearingBuchung.BelegInfo();
 
-                var reader1 = _mandant.MainDevice.ConnectionAdoNet.ExecuteReader(sql);
+                using (var reader1 = _mandant.MainDevice.ConnectionAdoNet.ExecuteReader(sql))
                 if (reader1.Read())
                 {
                     belegInfo.BelID = reader1.GetInt32("BelID");

@@ -117,9 +117,7 @@ namespace Desk.Buchungsimport.ClearingBasic
             {
                 string Sql = string.Format(@"INSERT INTO BRAVOVELClearing (Mandant, Sitzung, ReferenzID, Zeile) 
         VALUES ({0}, {1}, {2}, '{3}')", mandant.Id, Sitzung, BuchungsautomatID, EscapeSql(Zeile));
-                // Uses ExecuteReader for an INSERT, and the returned reader is never read or
-                // closed.
-                mandant.MainDevice.ConnectionAdoNet.ExecuteReader(Sql);
+                mandant.MainDevice.ConnectionAdoNet.ExecuteNonQuery(Sql);
             }
             catch (Exception)
             {
@@ -175,7 +173,7 @@ namespace Desk.Buchungsimport.ClearingBasic
                 // MAX(ID) per client is read right after the insert. A concurrent insert for the
                 // same client in between would return the other row's ID.
                 Sql = string.Format(@"SELECT MAX(ID) FROM BRAVOVELBuchungsautomat WHERE Mandant = {0}", mandant.Id);
-                var Reader = mandant.MainDevice.ConnectionAdoNet.ExecuteReader(Sql);
+                using (var Reader = mandant.MainDevice.ConnectionAdoNet.ExecuteReader(Sql))
                 if (Reader.Read())
                 {
                     return Reader.GetInt32(0);
@@ -190,7 +188,7 @@ namespace Desk.Buchungsimport.ClearingBasic
 
         /// <summary>
         /// Loads one holding row by ID for this client, or returns null if it is missing or any
-        /// read fails. The Steuer fields are not loaded here.
+        /// read fails.
         /// </summary>
         public static BuchungsTransferObject LoadBuchungsautomat(int Id)
         {
@@ -198,10 +196,10 @@ namespace Desk.Buchungsimport.ClearingBasic
             try
             {
                 string Sql = string.Format(@"SELECT ID, Mandant, Sitzung, Periode, KtoSoll, KtoSollTyp, KtoHaben, KtoHabenTyp, Belegdatum, Belegnummer, Buchungstext, Buchungsmemo, Buchungsbetrag, 
-                                  Buchungswaehrung, Eigenwaehrungsbetrag, Buchungsschluessel, Adresse, OPNr, OPBetrag, OPInkassoart, OPFaelligkeit, OPDatum, error, Buchungsdatum 
+                                  Buchungswaehrung, Eigenwaehrungsbetrag, Buchungsschluessel, Adresse, OPNr, OPBetrag, OPInkassoart, OPFaelligkeit, OPDatum, error, Steuerart, Steuercode, Steuerberechnung, Buchungsdatum 
                                   FROM BRAVOVELBuchungsautomat WHERE Id = {0} AND Mandant = {1}", Id,mandant.Id);
 
-                var Reader = mandant.MainDevice.ConnectionAdoNet.ExecuteReader(Sql);
+                using (var Reader = mandant.MainDevice.ConnectionAdoNet.ExecuteReader(Sql))
                 if (Reader.Read())
                 {
                     Correct.ID = Reader.GetInt32("ID");
@@ -221,6 +219,9 @@ namespace Desk.Buchungsimport.ClearingBasic
                     Correct.Attribut = Reader.GetInt32("Buchungsschluessel");
                     Correct.Adresse = Reader.GetInt32("Adresse");
                     Correct.Buchungsdatum = Reader.GetDateTime("Buchungsdatum");
+                    Correct.Steuerart = Reader.GetString("Steuerart");
+                    Correct.Steuercode = ConversionHelper.ToString(Reader.GetInt16("Steuercode"));
+                    Correct.Steuerberechnung = Reader.GetInt16("Steuerberechnung");
                     Correct.error = Reader.GetString("error");
                     // SitzungsName is looked up in the session table per row, not read from the
                     // holding row.
@@ -280,7 +281,7 @@ namespace Desk.Buchungsimport.ClearingBasic
                                   Buchungswaehrung, Eigenwaehrungsbetrag, Buchungsschluessel, Adresse, OPNr, OPBetrag, OPInkassoart, OPFaelligkeit, OPDatum, error, Steuerart, Steuercode, Steuerberechnung, Buchungsdatum 
                                   FROM BRAVOVELBuchungsautomat WHERE Sitzung = {0} AND Mandant = {1} AND ISNULL([Tan], 0) = 0",sitzungsID, mandant.Id);
 
-                var Reader = mandant.MainDevice.ConnectionAdoNet.ExecuteReader(Sql);
+                using (var Reader = mandant.MainDevice.ConnectionAdoNet.ExecuteReader(Sql))
                 while (Reader.Read())
                 {
                     BuchungsTransferObject Correct = new BuchungsTransferObject();
@@ -328,15 +329,16 @@ namespace Desk.Buchungsimport.ClearingBasic
         }
 
         /// <summary>
-        /// Posts a single holding row. On success Tan is written back, which excludes the row from
-        /// later loads and deletes. On failure the error text is stored. Returns the Tan, or 0.
+        /// Posts a single holding row that has no Tan yet. On success Tan is written back, which
+        /// excludes the row from later loads, posts and deletes. On failure the error text is
+        /// stored. Returns the Tan, or 0.
         /// </summary>
         public static int BucheId(int Id)
         {
             int tan = 0;
             BuchungsTransferObject buchung = new BuchungsTransferObject();
-            string Sql = string.Format(@"SELECT * FROM BRAVOVELBuchungsautomat WHERE Id = {0} AND Mandant = {1}", Id, mandant.Id);
-            var Reader = mandant.MainDevice.ConnectionAdoNet.ExecuteReader(Sql);
+            string Sql = string.Format(@"SELECT * FROM BRAVOVELBuchungsautomat WHERE Id = {0} AND Mandant = {1} AND ISNULL(Tan, 0) = 0", Id, mandant.Id);
+            using (var Reader = mandant.MainDevice.ConnectionAdoNet.ExecuteReader(Sql))
             if (Reader.Read())
             {
                  buchung = LoadBuchungsautomat(Reader.GetInt32("Id"));
@@ -405,15 +407,15 @@ namespace Desk.Buchungsimport.ClearingBasic
             }
         }
         /// <summary>
-        /// Posts every row of the session one at a time, including rows that already have a Tan. It
-        /// always returns 0.
+        /// Posts every row of the session one at a time through BucheId, which skips rows that
+        /// already have a Tan. It always returns 0.
         /// </summary>
         public static int BucheSitzung(int Sitzung)
         {
             int tan = 0;
             ClearingBuchung Correct = new ClearingBuchung();
             string Sql = string.Format(@"SELECT Id FROM BRAVOVELBuchungsautomat WHERE Sitzung = {0} AND Mandant = {1}", Sitzung, mandant.Id);
-            var Reader = mandant.MainDevice.ConnectionAdoNet.ExecuteReader(Sql);
+            using (var Reader = mandant.MainDevice.ConnectionAdoNet.ExecuteReader(Sql))
             while (Reader.Read())
             {
                 tan = BucheId(Reader.GetInt32("Id"));

@@ -21,14 +21,16 @@ namespace Desk.Buchungsimport.ClearingBasic
         }
 
         /// <summary>
-        /// Returns the posting Tan, or 0. The error is set on every path that returns, and holds
-        /// the concatenated ApplicationStateInfo errors after an update attempt.
+        /// Returns the posting Tan, or 0. The error is set on every path that returns: a booking
+        /// that already carries an error is not posted and returns that error, and after an update
+        /// attempt it holds the concatenated ApplicationStateInfo errors.
         /// </summary>
         public int Save(BuchungsTransferObject Buchung, bool Vorschau,string SitzungsName, out string error)
         {
             if (!string.IsNullOrEmpty(Buchung.error))
             {
-                error = string.Empty;
+                error = Buchung.error;
+                return 0;
             }
             Transaktion Transaktion = new Transaktion(mandant);
             Transaktion.AddNew();
@@ -108,10 +110,10 @@ namespace Desk.Buchungsimport.ClearingBasic
             Transaktion.Buchung.AdressHandle = Buchung.Adresse;
             Transaktion.Buchung.BelegDatum = Buchung.Belegdatum;
 
-            // Account type and cost centre are taken from the credit account. This needs the
-            // GetKonto result for KontoHaben to be non-null.
-            string SachkontoArt = mandant.MainDevice.GenericConnection.Lookup.GetString("Kontenart", "KHKSachkonten", string.Format("SaKto = '{0}' AND Mandant = {1}", ClearingBuchungsautomat.EscapeSql(Transaktion.Buchung.KontoHaben.Kontonummer), mandant.Id));
-            string Kostenstelle = mandant.MainDevice.GenericConnection.Lookup.GetString("Kostenstelle", "KHKSachkonten", string.Format("SaKto = '{0}' AND Mandant = {1}", ClearingBuchungsautomat.EscapeSql(Transaktion.Buchung.KontoHaben.Kontonummer), mandant.Id));
+            // Account type and cost centre are taken from the credit account. An unknown credit
+            // account finds neither, and the update below reports it.
+            string SachkontoArt = mandant.MainDevice.GenericConnection.Lookup.GetString("Kontenart", "KHKSachkonten", string.Format("SaKto = '{0}' AND Mandant = {1}", ClearingBuchungsautomat.EscapeSql(Transaktion.Buchung.KontoHaben?.Kontonummer), mandant.Id));
+            string Kostenstelle = mandant.MainDevice.GenericConnection.Lookup.GetString("Kostenstelle", "KHKSachkonten", string.Format("SaKto = '{0}' AND Mandant = {1}", ClearingBuchungsautomat.EscapeSql(Transaktion.Buchung.KontoHaben?.Kontonummer), mandant.Id));
             // Check der Kostenstelle
             if ((Buchung.Attribut & 512) == 512)
             {
@@ -188,11 +190,11 @@ namespace Desk.Buchungsimport.ClearingBasic
            ,[Buchungsschluessel]
            ,[Adresse])
 	   VALUES
-           ({0},{1},'{2}',{3},'{4}',{5},'{6}',{7},'{8}','{9}','{10}','{11}',{12},'EUR',{13},{14},{15})", mandant.Id
+           ({0},{1},'{2}',{3},'{4}',{5},'{6}',CONVERT(DATETIME,'{7}',104),'{8}','{9}','{10}','{11}',{12},'{16}',{13},{14},{15})", mandant.Id
                 , TAN, ClearingBuchungsautomat.EscapeSql(Buchung.Buchungsmemo), Buchung.Periode, ClearingBuchungsautomat.EscapeSql(Buchung.KontoSoll)
                 , Buchung.KontoSollTyp, ClearingBuchungsautomat.EscapeSql(Buchung.KontoHaben), Buchung.KontoHabenTyp
                 , Buchung.Belegdatum, ClearingBuchungsautomat.EscapeSql(Buchung.Belegnummer), ClearingBuchungsautomat.EscapeSql(Buchung.Buchungstext), ClearingBuchungsautomat.EscapeSql(Buchung.Buchungsmemo)
-                , ConversionHelper.ToString(Buchung.Betrag).Replace(',', '.'), ConversionHelper.ToString(Buchung.BetragEW).Replace(',', '.'), Buchung.Attribut, Buchung.Adresse);
+                , ConversionHelper.ToString(Buchung.Betrag).Replace(',', '.'), ConversionHelper.ToString(Buchung.BetragEW).Replace(',', '.'), Buchung.Attribut, Buchung.Adresse, ClearingBuchungsautomat.EscapeSql(Buchung.WKZ));
 
             mandant.MainDevice.ConnectionAdoNet.ExecuteNonQuery(Sql);
         }

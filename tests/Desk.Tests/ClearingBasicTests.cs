@@ -53,13 +53,18 @@ namespace Desk.Tests
             ClearingBuchungsautomat.save(Buchung("1360", "D10000", 119m, habenTyp: 1), "");
             ClearingBuchungsautomat.save(Buchung("1360", "1590", 10m, "CHF"), "");
             ClearingBuchungsautomat.save(Buchung("1360", "9999", 5m), "");
+            var flagged = Buchung("1360", "1590", 7m);
+            flagged.errorCode = "100";
+            flagged.error = "Beleg nicht in Fibu übergeben";
+            ClearingBuchungsautomat.save(flagged, "");
 
             Assert.True(ClearingBuchungsautomat.BucheBuchungen(ClearingBuchungsautomat.LoadeBuchungenBySitzungsID(sitzung)));
 
             var left = ClearingBuchungsautomat.LoadeBuchungenBySitzungsID(sitzung);
-            Assert.Equal(new[] { 10m, 5m }, left.Select(b => b.Betrag));
+            Assert.Equal(new[] { 10m, 5m, 7m }, left.Select(b => b.Betrag));
             Assert.Equal("Währung CHF ist nicht angelegt", left[0].error);
             Assert.Contains("9999", left[1].error);
+            Assert.Equal("Beleg nicht in Fibu übergeben", left[2].error);
             Assert.Equal(1, SageDb.Stored(mandant, "Tan > 0"));
             Assert.Equal("119", mandant.MainDevice.Lookup.GetString("Betrag", "KHKBuchungsjournal", "KtoHaben = 'D10000'"));
         }
@@ -69,14 +74,19 @@ namespace Desk.Tests
         {
             ClearingBuchungsautomat.Init("", "f", "Test", "Test");
             int sitzung = ClearingBuchungsautomat.Sitzung;
-            ClearingBuchungsautomat.save(Buchung("1360", "1590", 1m), "");
+            var taxed = Buchung("1360", "1590", 119m);
+            taxed.Steuerart = "VH";
+            taxed.Steuercode = "9";
+            ClearingBuchungsautomat.save(taxed, "");
             ClearingBuchungsautomat.save(Buchung("1360", "4970", 2m), "");
             var ids = ClearingBuchungsautomat.LoadeBuchungenBySitzungsID(sitzung).Select(b => b.ID).ToList();
 
             Assert.True(ClearingBuchungsautomat.BucheId(ids[0]) > 0);
+            Assert.Equal("19", mandant.MainDevice.Lookup.GetString("Steuerbetrag", "KHKBuchungsjournal", "Steuercode = 9"));
+            Assert.Equal(0, ClearingBuchungsautomat.BucheId(ids[0]));
             Assert.Equal(0, ClearingBuchungsautomat.BucheSitzung(sitzung));
             Assert.Empty(ClearingBuchungsautomat.LoadeBuchungenBySitzungsID(sitzung));
-            Assert.Equal(3, mandant.MainDevice.Lookup.GetInt16("COUNT(*)", "KHKBuchungsjournal", "1 = 1"));
+            Assert.Equal(2, mandant.MainDevice.Lookup.GetInt16("COUNT(*)", "KHKBuchungsjournal", "1 = 1"));
         }
 
         [Fact]
@@ -117,7 +127,9 @@ namespace Desk.Tests
             Assert.Equal("Periode existiert nicht", error);
             Assert.False(BasicTools.checkPerioden(new List<string> { "11/20/2025" }, out error));
             Assert.Equal("Periode gesperrt", error);
-            Assert.True(BasicTools.checkPerioden(new List<string> { "03/15/2026", "01.12.2025" }, out error));
+            Assert.False(BasicTools.checkPerioden(new List<string> { "03/15/2026", "01.12.2025" }, out error));
+            Assert.Equal("Periode Geschäftsjahresübergreifend", error);
+            Assert.True(BasicTools.checkPerioden(new List<string> { "03/15/2026", "01.12.2026" }, out error));
             Assert.Equal("", error);
         }
 
@@ -161,6 +173,14 @@ namespace Desk.Tests
             var notPosted = BasicTools.GetBelIDByOrderID("302-1111111-1111111", "WSBestellNr");
             Assert.Equal("102", notPosted.errorCode);
             Assert.True(BuchungValidator.checkWKZ(notPosted));
+
+            // The lookups leave no reader open that would lock the database for another connection.
+            BasicTools.GetOPNummer(77);
+            BasicTools.GetWKZBuchungserfassung(77);
+            BasicTools.GetBelIDByOrderID("302-1111111-1111111", "WSBestellNr");
+            var other = new Mandant(mandant.MainDevice.Lookup.GetString("file", "pragma_database_list", "name = 'main'"), 1);
+            other.MainDevice.ConnectionAdoNet.ExecuteNonQuery("UPDATE KHKOPHauptsatz SET SZahlung = 60");
+            Assert.Equal(59m, BasicTools.GetOPBetrag(77));
         }
 
         [Fact]
@@ -179,6 +199,8 @@ namespace Desk.Tests
 
             row[4] = "12.5";
             Assert.Equal(12.5m, new TransformToBaseObject().Transform(row, config, "en").Amount);
+            row[4] = "1,234.50";
+            Assert.Equal(1234.50m, new TransformToBaseObject().Transform(row, config, "en").Amount);
             row[4] = "abc";
             Assert.Equal(0m, new TransformToBaseObject().Transform(row, config, "en").Amount);
         }

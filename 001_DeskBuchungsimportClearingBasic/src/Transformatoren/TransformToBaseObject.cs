@@ -70,27 +70,26 @@ namespace Desk.Buchungsimport.ClearingBasic.Transformatoren
                
                     decimal _decimal;
                     _decimal = 0;
-                    // An amount is set only if it first parses under the current thread culture.
-                    // It is then read again with the chosen culture. If the first parse fails, the
-                    // field stays 0 and no error is raised.
+                    // An amount is set only if it parses under the chosen culture. If it does not,
+                    // the field stays 0 and no error is raised.
                     if (_jsonConfig.Amount >= 0)
-                    if (decimal.TryParse(_Zeile[_jsonConfig.Amount] , out _decimal))
-                        clearingObj.Amount = Convert.ToDecimal(_Zeile[_jsonConfig.Amount], CultureInfo.GetCultureInfo(culture)) ;
+                    if (decimal.TryParse(_Zeile[_jsonConfig.Amount], NumberStyles.Number, CultureInfo.GetCultureInfo(culture), out _decimal))
+                        clearingObj.Amount = _decimal;
                     if (_jsonConfig.Amount1 >= 0)
-                        if (decimal.TryParse(_Zeile[_jsonConfig.Amount1], out _decimal))
-                            clearingObj.Amount1 = Convert.ToDecimal(_Zeile[_jsonConfig.Amount1], CultureInfo.GetCultureInfo(culture));
+                        if (decimal.TryParse(_Zeile[_jsonConfig.Amount1], NumberStyles.Number, CultureInfo.GetCultureInfo(culture), out _decimal))
+                            clearingObj.Amount1 = _decimal;
                     if (_jsonConfig.Amount2 >= 0)
-                        if (decimal.TryParse(_Zeile[_jsonConfig.Amount2], out _decimal))
-                            clearingObj.Amount2 = Convert.ToDecimal(_Zeile[_jsonConfig.Amount2], CultureInfo.GetCultureInfo(culture));
+                        if (decimal.TryParse(_Zeile[_jsonConfig.Amount2], NumberStyles.Number, CultureInfo.GetCultureInfo(culture), out _decimal))
+                            clearingObj.Amount2 = _decimal;
                     if (_jsonConfig.Amount3 >= 0)
-                        if (decimal.TryParse(_Zeile[_jsonConfig.Amount3], out _decimal))
-                            clearingObj.Amount3 = Convert.ToDecimal(_Zeile[_jsonConfig.Amount3], CultureInfo.GetCultureInfo(culture));
+                        if (decimal.TryParse(_Zeile[_jsonConfig.Amount3], NumberStyles.Number, CultureInfo.GetCultureInfo(culture), out _decimal))
+                            clearingObj.Amount3 = _decimal;
                     if (_jsonConfig.Amount4 >= 0)
-                        if (decimal.TryParse(_Zeile[_jsonConfig.Amount4], out _decimal))
-                            clearingObj.Amount4 = Convert.ToDecimal(_Zeile[_jsonConfig.Amount4], CultureInfo.GetCultureInfo(culture));
+                        if (decimal.TryParse(_Zeile[_jsonConfig.Amount4], NumberStyles.Number, CultureInfo.GetCultureInfo(culture), out _decimal))
+                            clearingObj.Amount4 = _decimal;
                     if (_jsonConfig.Amount5 >= 0)
-                        if (decimal.TryParse(_Zeile[_jsonConfig.Amount5], out _decimal))
-                            clearingObj.Amount5 = Convert.ToDecimal(_Zeile[_jsonConfig.Amount5], CultureInfo.GetCultureInfo(culture));
+                        if (decimal.TryParse(_Zeile[_jsonConfig.Amount5], NumberStyles.Number, CultureInfo.GetCultureInfo(culture), out _decimal))
+                            clearingObj.Amount5 = _decimal;
 
                 clearingObj.User = _jsonConfig.User >= 0 ?  _Zeile[_jsonConfig.User] : "" ;
                 clearingObj.Description = _jsonConfig.Description >= 0 ? _Zeile[_jsonConfig.Description] : "";
