@@ -212,10 +212,10 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                 // Has to run before the first save, because it receives the header, the file, the
                 // plug-in name and the session name.
                 ClearingBuchungsautomat.Init(header, Filename, Name, settings.SitzungName);
-                // Only the distinct posted dates after the first one go into the period check, so
-                // the first distinct date is never passed to checkPerioden. Lines whose date falls
-                // into a closed period are caught here, before anything is saved.
-                List<string> orderdates = (records.Select(c => c.posteddate).Distinct()).Skip(1).ToList();
+                // Every distinct posted date goes into the period check; an empty one, as on a
+                // summary line, is left out. Lines whose date falls into a closed period are caught
+                // here, before anything is saved.
+                List<string> orderdates = (records.Select(c => c.posteddate).Distinct()).Where(d => !string.IsNullOrEmpty(d)).ToList();
                 Logger.LogInformation("Prüfen der Perioden", null);
                 if (!BasicTools.checkPerioden(orderdates, out Meldung))
                 {
@@ -278,8 +278,8 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                                     Logger.LogInformation("Fehler beim Speichern der Buchung: " + Buchung.error, null);
                                 }
                             }
-                            // Percentage-type item fees, including CSBAFee, go to the
-                            // GebuehrenAmazon account through GebuehrArt.prozent.
+                            // Percentage-type item fees go to the GebuehrenAmazon account through
+                            // GebuehrArt.prozent, CSBAFee to the CSBA account.
                             if(line.amounttype == "ItemFees" && line.amountdescription == "Commission" 
                             || line.amounttype == "ItemFees" && line.amountdescription == "ShippingHB"
                             || line.amounttype == "ItemFees" && line.amountdescription == "RefundCommission"
@@ -289,7 +289,7 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                             || line.amounttype == "ItemFees" && line.amountdescription == "CSBAFee")
                             {
                                 var sub = new BuchungsTransferObject();
-                                bucheGebuehr(sub, line, GebuehrArt.prozent);
+                                bucheGebuehr(sub, line, line.amountdescription == "CSBAFee" ? GebuehrArt.CSBA : GebuehrArt.prozent);
                                 ClearingBuchungsautomat.save(sub, log);
                                 ret = true;
                             }
@@ -344,10 +344,9 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                             }
                             if(line.amountdescription == "BuyerRecharge")
                             {
-                                // This conversion uses the thread culture, not settings.culture
-                                // like the helpers do. A positive recharge goes to the clearing
-                                // account; zero or a negative amount is booked as a fee.
-                                if(Convert.ToDecimal(line.amount) > 0)
+                                // A positive recharge goes to the clearing account; zero or a
+                                // negative amount is booked as a fee.
+                                if(Convert.ToDecimal(line.amount, CultureInfo.GetCultureInfo(settings.culture)) > 0)
                                 {
                                     BuchungsTransferObject subbucheNichtZugeordneterUmsatz = new BuchungsTransferObject();
                                     bucheNichtZugeordneterUmsatz(subbucheNichtZugeordneterUmsatz, line, "Buyer Recharge");
@@ -477,7 +476,7 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                             if (!ret)
                             {
                                 BuchungsTransferObject sub = new BuchungsTransferObject();
-                                bucheNichtZugeordneterUmsatz(sub, line, "Lightning Deal Fee nicht zugeordnet");
+                                bucheNichtZugeordneterUmsatz(sub, line, "CouponRedemptionFee nicht zugeordnet");
                                 ClearingBuchungsautomat.save(sub, log);
                             }
                             break;
@@ -492,7 +491,7 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                             if (!ret)
                             {
                                 BuchungsTransferObject sub = new BuchungsTransferObject();
-                                bucheNichtZugeordneterUmsatz(sub, line, "Lightning Deal Fee nicht zugeordnet");
+                                bucheNichtZugeordneterUmsatz(sub, line, "Commingling VAT nicht zugeordnet");
                                 ClearingBuchungsautomat.save(sub, log);
                             }
                             break;
@@ -507,7 +506,7 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                             if (!ret)
                             {
                                 BuchungsTransferObject sub = new BuchungsTransferObject();
-                                bucheNichtZugeordneterUmsatz(sub, line, "Lightning Deal Fee nicht zugeordnet");
+                                bucheNichtZugeordneterUmsatz(sub, line, "Vine Enrollment Fee nicht zugeordnet");
                                 ClearingBuchungsautomat.save(sub, log);
                             }
                             break;
@@ -522,10 +521,11 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                 }
                 String AkrivString = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Filename), "Archiv");
                 if (!Directory.Exists(AkrivString)) Directory.CreateDirectory(AkrivString);
-                // The file is moved only after every line has been saved. If a file with the same
-                // name already exists in Archiv, File.Move throws and the method returns -1 even
-                // though all bookings of this run are already stored.
-                File.Move(Filename, AkrivString + @"\" + Path.GetFileName(Filename));
+                // The file is moved only after every line has been saved. A file of the same name
+                // archived before is kept, and this one gets the time of the import in front.
+                string Ziel = AkrivString + @"\" + Path.GetFileName(Filename);
+                if (File.Exists(Ziel)) Ziel = AkrivString + @"\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + Path.GetFileName(Filename);
+                File.Move(Filename, Ziel);
                 // Ende der Verarbeitung
                 return new ParseImportFileResult(ClearingBuchungsautomat.Sitzung, null, null);
             }
@@ -584,8 +584,8 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
             else
             {
                 Buchung.Adresse          = binfo.AdressHandle;
-                // Order and Refund credit the invoice recipient, as account type 1. Refund only
-                // changes the text to "Rückerstattung".
+                // Order, Refund and Chargeback Refund credit the invoice recipient, as account
+                // type 1. The refunds only change the text to "Rückerstattung".
                 if (line.transactiontype == "Order")
                 {
                     Buchung.KontoSoll    = settings.Sachkonto;
@@ -594,7 +594,7 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                     Buchung.KontoHabenTyp    = 1;
                     Buchung.Attribut         = 41;
                 }
-                if (line.transactiontype == "Refund") 
+                if (line.transactiontype == "Refund" || line.transactiontype == "Chargeback Refund")
                 {
                     Buchung.KontoSoll    = settings.Sachkonto;
                     Buchung.KontoSollTyp     = 3;

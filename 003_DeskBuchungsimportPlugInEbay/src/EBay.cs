@@ -230,16 +230,15 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                                 internationaleGebuehrGebucht = true;
                         }
 
-                        // The row is sent to clearing only when none of order, fee or
-                        // international fee was booked. If any one part succeeded, no clearing
-                        // entry is written.
-                        if (!bestellungGebucht && !gebuehrGebucht && !internationaleGebuehrGebucht)
+                        // The row's amount is sent to clearing whenever the order or refund itself
+                        // was not booked, whatever became of its fees.
+                        if (!bestellungGebucht)
                         {
                             if (!bestellungGebucht)
                                 bestellungstext = $"Fehler bei Buchung der Bestellung bzw. Rückerstattung. Bestellnr.: { line.OrderNumber}";
-                            if (!gebuehrGebucht)
+                            else if (!gebuehrGebucht)
                                 bestellungstext = $"Fehler bei Buchung der Gebühr. Bestellnr.: { line.OrderNumber}";
-                            if (!internationaleGebuehrGebucht)
+                            else if (!internationaleGebuehrGebucht)
                                 bestellungstext = $"Fehler bei Buchung der internationalen Gebühr. Bestellnr.: { line.OrderNumber}";
 
                             BuchungsTransferObject bto = new BuchungsTransferObject();
@@ -278,9 +277,11 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                 if (!Directory.Exists(archiv))
                     Directory.CreateDirectory(archiv);
 
-                // File.Move throws if a file of the same name already exists in Archiv. The catch
-                // then returns -1 after the bookings of this run have already been saved.
-                System.IO.File.Move(Filename, archiv + "\\" + System.IO.Path.GetFileName(Filename));
+                // A file of the same name archived before is kept, and this one gets the time of
+                // the import in front.
+                string ziel = archiv + "\\" + System.IO.Path.GetFileName(Filename);
+                if (File.Exists(ziel)) ziel = archiv + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + System.IO.Path.GetFileName(Filename);
+                System.IO.File.Move(Filename, ziel);
 
                 return new ParseImportFileResult(ClearingBuchungsautomat.Sitzung, null, null);
             }
@@ -380,6 +381,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                 // If one fails, nothing is booked and the message lists the dates.
                 if (!BasicTools.checkPerioden(tempDateList, out errDates))
                 {
+                    File.Delete(fileFiltered);
                     return new ParseImportFileResult(-1, null, errDates);
                 }
 
@@ -463,13 +465,13 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                                 internationaleGebuehrGebucht = true;
                         }
 
-                        if (!bestellungGebucht && !gebuehrGebucht && !internationaleGebuehrGebucht)
+                        if (!bestellungGebucht)
                         {
                             if (!bestellungGebucht)
                                 message = $"Fehler bei Buchung der Bestellung bzw. Rückerstattung. Bestellnr.: { line.Bestellnummer}";
-                            if (!gebuehrGebucht)
+                            else if (!gebuehrGebucht)
                                 message = $"Fehler bei Buchung der Gebühr. Bestellnr.: { line.Bestellnummer}";
-                            if (!internationaleGebuehrGebucht)
+                            else if (!internationaleGebuehrGebucht)
                                 message = $"Fehler bei Buchung der internationalen Gebühr. Bestellnr.: { line.Bestellnummer}";
 
                             BuchungsTransferObject bto = new BuchungsTransferObject();
@@ -504,7 +506,9 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                 if (!Directory.Exists(archiv))
                     Directory.CreateDirectory(archiv);
 
-                System.IO.File.Move(Filename, archiv + "\\" + System.IO.Path.GetFileName(Filename));
+                string ziel = archiv + "\\" + System.IO.Path.GetFileName(Filename);
+                if (File.Exists(ziel)) ziel = archiv + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + System.IO.Path.GetFileName(Filename);
+                System.IO.File.Move(Filename, ziel);
                 // The temporary file is written to the working directory, not next to the import
                 // file, so it is deleted here by that same relative name.
                 File.Delete(fileFiltered);
@@ -557,8 +561,8 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
 
         /// <summary>
         /// The name is the input name plus "tmp" with a .csv extension, and it has no directory
-        /// part, so the file goes to the current working directory. Any write failure returns an
-        /// empty string.
+        /// part, so the file goes to the current working directory. A write failure is passed on
+        /// to the caller.
         /// </summary>
         private string ExportToFile(StringBuilder outfile, string filename)
         {
@@ -572,7 +576,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
             }
             catch (Exception)
             {
-                return string.Empty;
+                throw;
             }
         }
 
@@ -933,7 +937,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
             int Periode = 0;
             Periode = BasicTools.Date2Periode(Convert.ToDateTime(line.TransactionDate));
             Buchung.SitzungsName = settings.SitzungName;
-            Buchung.Buchungsmemo = line.OrderNumber + " " + line.OrderNumber;
+            Buchung.Buchungsmemo = line.OrderNumber + " " + line.Description;
             Buchung.Buchungstext = _Buchungstext;
             Buchung.Belegnummer = StringWithMaxLength(line.OrderNumber, 20);
             Buchung.Betrag = line.Amount;

@@ -89,10 +89,7 @@ namespace Desk.Buchungsimport.PlugIn.Limango
             // value is what the import returns.
             ClearingBuchungsautomat.Init("", Filename, Name, settings.SitzungName);
 
-            if (settings.BuchungsdatumAuswahl.ToUpper() == "JA")
-            {
-                _buchungsDatum = Buchungsdatum;
-            }
+            _buchungsDatum = Buchungsdatum;
 
             foreach (var row in lines)
             {
@@ -112,9 +109,9 @@ namespace Desk.Buchungsimport.PlugIn.Limango
                 {
                     // AbZeichen is a 1-based start position: a value of 3 keeps the TransactionID
                     // from its third character on (Substring(2)). Zero or less leaves the ID
-                    // whole; a non-numeric or empty setting throws, and a value past the ID's
-                    // length throws too.
-                    if (Convert.ToInt32(settings.AbZeichen.ToString()) > 0) line.TransactionID = line.TransactionID.Substring(Convert.ToInt32(settings.AbZeichen.ToString()) - 1);
+                    // whole; a non-numeric or empty setting throws, and an ID too short for the
+                    // position becomes empty.
+                    if (Convert.ToInt32(settings.AbZeichen.ToString()) > 0) line.TransactionID = line.TransactionID.Substring(Math.Min(Convert.ToInt32(settings.AbZeichen.ToString()) - 1, line.TransactionID.Length));
 
                     // Lines whose TransactionID is empty after trimming are skipped and produce no
                     // booking.
@@ -133,16 +130,18 @@ namespace Desk.Buchungsimport.PlugIn.Limango
                 }
             }
 
-            // The archive folder lies next to the import file. File.Move throws if a file of the
-            // same name is already archived there, so the same file name cannot be imported twice
-            // without clearing the archive.
+            // The archive folder lies next to the import file. A file of the same name archived
+            // before is kept, and this one gets the time of the import in front.
             string archivFolder = Path.Combine(Path.GetDirectoryName(Filename), "Archiv");
             if (!Directory.Exists(archivFolder)) Directory.CreateDirectory(archivFolder);
 
-            File.Move(Filename, archivFolder + @"\" + Path.GetFileName(Filename));
+            string ziel = archivFolder + @"\" + Path.GetFileName(Filename);
+            if (File.Exists(ziel)) ziel = archivFolder + @"\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + Path.GetFileName(Filename);
+            File.Move(Filename, ziel);
 
 
-            return new ParseImportFileResult(Desk.Buchungsimport.ClearingBasic.ClearingBuchungsautomat.Sitzung, null, null);
+            // A booking that could not be saved is reported with the session.
+            return new ParseImportFileResult(Desk.Buchungsimport.ClearingBasic.ClearingBuchungsautomat.Sitzung, null, string.IsNullOrEmpty(sError) ? null : sError);
 
         }
 
@@ -154,8 +153,8 @@ namespace Desk.Buchungsimport.PlugIn.Limango
             hPeriode = BasicTools.Date2Periode(Convert.ToDateTime(line.TransactionDate));
 
             // With "JA" the period comes from the chosen booking date instead of the line date.
-            // Unlike the check in ParseImportFile this compare is case-sensitive, so "ja" sets
-            // _buchungsDatum but keeps the line-date period.
+            // Unlike the check in ParseImportFile this compare is case-sensitive, so "ja" keeps
+            // the line-date period.
             if (settings.BuchungsdatumAuswahl == "JA") hPeriode = BasicTools.Date2Periode(Convert.ToDateTime(_buchungsDatum));
 
             ClearingBuchung.BelegInfo aBelegInfo = BasicTools.GetBelIDByOrderID(sOrderID, TransactionIDFieldName);
@@ -171,9 +170,6 @@ namespace Desk.Buchungsimport.PlugIn.Limango
 
                 Buchung.BetragEW = Buchung.Betrag;
             Buchung.Periode = hPeriode;
-            // _buchungsDatum is only assigned when BuchungsdatumAuswahl is "JA"; otherwise it
-            // keeps its value from an earlier import on this instance, or DateTime.MinValue on the
-            // first one.
             Buchung.Belegdatum = _buchungsDatum;
             Buchung.Buchungsdatum = _buchungsDatum;
 

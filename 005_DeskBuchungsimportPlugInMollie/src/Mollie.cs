@@ -29,9 +29,10 @@ namespace Desk.Buchungsimport.PlugIn.Mollie
         public string ValidFileExtension {  get { return plugInValidFileExtension; } }
 
         /// <summary>
-        /// A new 70x28 bitmap is created on every read of the property.
+        /// A new 70x28 bitmap is created on every read of the property; the resource image it is
+        /// scaled from is released.
         /// </summary>
-        public Image Icon { get { return new Bitmap(Properties.Resources.molli, new Size(70, 28)); } }
+        public Image Icon { get { using (var bild = Properties.Resources.molli) return new Bitmap(bild, new Size(70, 28)); } }
 
         public Type SettingsType { get { return typeof(MySettings); } }
 
@@ -164,9 +165,11 @@ namespace Desk.Buchungsimport.PlugIn.Mollie
             if (!Directory.Exists(archiv))
                 Directory.CreateDirectory(archiv);
 
-            // File.Move throws if a file of the same name is already in the archive, for example
-            // when a settlement file is imported twice.
-            File.Move(Filename, archiv + "\\" + Path.GetFileName(Filename));
+            // A file of the same name archived before, for example when a settlement file is
+            // imported twice, is kept, and this one gets the time of the import in front.
+            string ziel = archiv + "\\" + Path.GetFileName(Filename);
+            if (File.Exists(ziel)) ziel = archiv + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + Path.GetFileName(Filename);
+            File.Move(Filename, ziel);
 
             return new ParseImportFileResult((int)ClearingBuchungsautomat.Sitzung, null, null);
         }

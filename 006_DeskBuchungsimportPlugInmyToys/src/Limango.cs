@@ -138,10 +138,13 @@ namespace Desk.Buchungsimport.PlugIn.myToys
             }
 
             // The file is moved into an "Archiv" folder next to it after all rows are processed;
-            // File.Move throws if a file of the same name is already archived there.
+            // a file of the same name archived before is kept, and this one gets the time of the
+            // import in front.
             String Archivordner = Path.Combine(Path.GetDirectoryName(Filename), "Archiv");
             if (!Directory.Exists(Archivordner)) Directory.CreateDirectory(Archivordner);
-            File.Move (Filename, Archivordner+@"\"+ Path.GetFileName(Filename));
+            String Ziel = Archivordner+@"\"+ Path.GetFileName(Filename);
+            if (File.Exists(Ziel)) Ziel = Archivordner+@"\"+ DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + Path.GetFileName(Filename);
+            File.Move (Filename, Ziel);
 
             return new Buchungsimport.IPlugIn.ParseImportFileResult(ClearingBuchungsautomat.Sitzung, null, null);
         }

@@ -419,13 +419,14 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
                     }
                 }
                 // The move runs only when every earlier step succeeded, so a file rejected by
-                // validation stays in place. If a file of the same name already exists in
-                // "Archiv", File.Move throws and the catch block returns 0, even though the rows
-                // were already saved.
+                // validation stays in place. A file of the same name archived before in "Archiv"
+                // is kept, and this one gets the time of the import in front.
                 string PathArchive = Path.Combine(Path.GetDirectoryName(Filename), "Archiv");
                 if (!Directory.Exists(PathArchive))
                     Directory.CreateDirectory(PathArchive);
-                File.Move(Filename, PathArchive + "\\" + Path.GetFileName(Filename));
+                string PathTarget = PathArchive + "\\" + Path.GetFileName(Filename);
+                if (File.Exists(PathTarget)) PathTarget = PathArchive + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + Path.GetFileName(Filename);
+                File.Move(Filename, PathTarget);
                 return new ParseImportFileResult(ClearingBuchungsautomat.Sitzung, null, null);
             }
             catch (Exception ex)
@@ -467,9 +468,10 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
                     isValid = true;
                     ClearingBuchung.BelegInfo BelInfo = BasicTools.GetBelIDByOrderID(line._external_ref, TransactionIDFieldName);
                     decimal dec;
-                    // The fee is attempted only when the price parses. Otherwise, or when the fee
-                    // booking sets an error, the row is booked to the clearing account.
-                    if (decimal.TryParse(line.single_price, out dec))
+                    // The fee is attempted only when the price parses with the configured culture.
+                    // Otherwise, or when the fee booking sets an error, the row is booked to the
+                    // clearing account.
+                    if (decimal.TryParse(line.single_price, NumberStyles.Number, CultureInfo.GetCultureInfo(settings.culture), out dec))
                     {
 
                         BuchungsTransferObject Buchung1 = new BuchungsTransferObject();

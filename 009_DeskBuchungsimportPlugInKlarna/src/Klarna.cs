@@ -130,13 +130,9 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
             // Must run before the loop so save2 writes into this session; its Sitzung is returned
             // as the result.
             ClearingBuchungsautomat.Init("", Filename, Name, settings.SitzungName);
-            // _buchungsDatum is a field and is only assigned when the option is "JA"; otherwise it
-            // keeps its previous value (default DateTime on a fresh instance), and every booking
-            // still copies it into Buchungsdatum.
-            if (settings.BuchungsdatumAuswahl.ToUpper() == "JA")
-            {
-                _buchungsDatum = Buchungsdatum;
-            }
+            // Every booking copies the chosen date into Buchungsdatum; with the option "JA" it
+            // also gives period and document date.
+            _buchungsDatum = Buchungsdatum;
             foreach (List<String> data in csvData)
             {
                 zahlungenImported++;
@@ -203,15 +199,17 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
                 }
             }
             // Runs only after every row has been handled, so the file is archived even when rows
-            // were skipped or bookings returned error code "400". The Archiv folder sits next to
-            // the source file and is created on first use.
+            // were skipped or bookings returned error code "400"; that error is returned with the
+            // session. The Archiv folder sits next to the source file and is created on first use.
             string archiv = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Filename), "Archiv");
             if (!System.IO.Directory.Exists(archiv))
                 System.IO.Directory.CreateDirectory(archiv);
-            // File.Move throws if a file of the same name already exists in Archiv, so importing a
-            // file with a reused name fails here after all bookings were already saved.
-            System.IO.File.Move(Filename, archiv + "\\" + System.IO.Path.GetFileName(Filename));
-            return new ParseImportFileResult(ClearingBuchungsautomat.Sitzung, null, null);
+            // A file of the same name archived before is kept, and this one gets the time of the
+            // import in front.
+            string ziel = archiv + "\\" + System.IO.Path.GetFileName(Filename);
+            if (System.IO.File.Exists(ziel)) ziel = archiv + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + System.IO.Path.GetFileName(Filename);
+            System.IO.File.Move(Filename, ziel);
+            return new ParseImportFileResult(ClearingBuchungsautomat.Sitzung, null, string.IsNullOrEmpty(errorMessage) ? null : errorMessage);
         }
         private void bucheCaptureRefund2(BuchungsTransferObject Buchung, ClearingBaseObject line)
         {
@@ -340,6 +338,8 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
             // becomes 1.50.
             if ((settings.Vorzeichentausch ?? string.Empty).ToUpper() == "JA")
                 Buchung.Betrag = Buchung.Betrag * (-1);
+            Buchung.BetragEW = Buchung.Betrag;
+            Buchung.SitzungsName = settings.SitzungName;
             Buchung.KontoHabenTyp = (short)3;
             Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
             // Fees carry tax only when this setting is "JA"; SteuerValidator was run on the same

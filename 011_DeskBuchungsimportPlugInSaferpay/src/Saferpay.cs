@@ -180,17 +180,20 @@ namespace Desk.Buchungsimport.PlugIn.Saferpay
 
             }
 
-            // The file is moved only after all rows are processed. File.Move throws if a file with
-            // the same name already exists in Archiv.
+            // The file is moved only after all rows are processed. A file with the same name
+            // archived before is kept, and this one gets the time of the import in front.
             string path = Path.Combine(Path.GetDirectoryName(Filename), "Archiv");
             if (!Directory.Exists(path)) Directory.CreateDirectory(path);
-            File.Move(Filename, path + "\\" + System.IO.Path.GetFileName(Filename));
+            string target = path + "\\" + System.IO.Path.GetFileName(Filename);
+            if (File.Exists(target)) target = path + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + System.IO.Path.GetFileName(Filename);
+            File.Move(Filename, target);
 
 
             
 
-            // The result carries the session created by the automat.
-            return new ParseImportFileResult(ClearingBasic.ClearingBuchungsautomat.Sitzung, null, null);
+            // The result carries the session created by the automat, and a posting that could not
+            // be saved.
+            return new ParseImportFileResult(ClearingBasic.ClearingBuchungsautomat.Sitzung, null, string.IsNullOrEmpty(errorBelegTransfer) ? null : errorBelegTransfer);
 
         }
 

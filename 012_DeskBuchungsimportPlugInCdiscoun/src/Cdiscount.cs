@@ -114,12 +114,12 @@ namespace Desk.Buchungsimport.PlugIn.Cdiscount
                         nextLine.TransaktionID = wsheet.Cell("D" + q.ToString()).Value.ToString();
                         // Amount cells go through ConvertToDecimal, so text that cannot be parsed
                         // becomes 0, and a zero amount means no posting for that column.
-                        nextLine.Betrag = ConvertToDecimal(wsheet.Cell("H" + q.ToString()).Value.ToString());
-                        nextLine.Gebuehr1 = ConvertToDecimal(wsheet.Cell("J" + q.ToString()).Value.ToString());
-                        nextLine.Gebuehr2 = ConvertToDecimal(wsheet.Cell("K" + q.ToString()).Value.ToString());
-                        nextLine.Gebuehr3 = ConvertToDecimal(wsheet.Cell("L" + q.ToString()).Value.ToString());
-                        nextLine.Retour = ConvertToDecimal(wsheet.Cell("M" + q.ToString()).Value.ToString());
-                        nextLine.Gebuehr5 = ConvertToDecimal(wsheet.Cell("N" + q.ToString()).Value.ToString());
+                        nextLine.Betrag = ConvertToDecimal(wsheet.Cell("H" + q.ToString()).Value);
+                        nextLine.Gebuehr1 = ConvertToDecimal(wsheet.Cell("J" + q.ToString()).Value);
+                        nextLine.Gebuehr2 = ConvertToDecimal(wsheet.Cell("K" + q.ToString()).Value);
+                        nextLine.Gebuehr3 = ConvertToDecimal(wsheet.Cell("L" + q.ToString()).Value);
+                        nextLine.Retour = ConvertToDecimal(wsheet.Cell("M" + q.ToString()).Value);
+                        nextLine.Gebuehr5 = ConvertToDecimal(wsheet.Cell("N" + q.ToString()).Value);
                         nextLine.TransaktionsDatum = wsheet.Cell("G" + q.ToString()).Value.ToString();
 
                         // Rows whose date in column G does not parse are skipped without any
@@ -178,13 +178,19 @@ namespace Desk.Buchungsimport.PlugIn.Cdiscount
                 }
                 }
 
+                wbook.Dispose();
+
             //Ordner erstellen falls nich vorhanden, wohin originaldatei verschoben werden soll
             string directory = Path.Combine(Path.GetDirectoryName(Filename), "Archiv");
                 if (!Directory.Exists(directory))
                     Directory.CreateDirectory(directory);
 
                 //Originaldatei verschieben
-                File.Move(Filename, directory + "\\" + Path.GetFileName(Filename));
+                // A file of the same name archived before is kept, and this one gets the time of
+                // the import in front.
+                string target = directory + "\\" + Path.GetFileName(Filename);
+                if (File.Exists(target)) target = directory + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + Path.GetFileName(Filename);
+                File.Move(Filename, target);
 
                 // On success the session value from ClearingBuchungsautomat is returned; every
                 // failure path returns -1.
@@ -308,17 +314,17 @@ namespace Desk.Buchungsimport.PlugIn.Cdiscount
         /// <summary>
         /// This function parses the specified value and creates a valid decimal number.
         /// </summary>
-        /// <param name="wert"></param>
+        /// <param name="zelle">cell value, a number or a text</param>
         /// <returns>decimal</returns>
-        private decimal ConvertToDecimal(string wert)
+        private decimal ConvertToDecimal(object zelle)
         {
-            // Only the euro sign is removed before parsing. decimal.TryParse then uses the current
-            // thread culture, not settings.culture, so the decimal separator depends on the
-            // machine.
+            // A number cell is written and a text cell read with settings.culture; only the euro
+            // sign is removed before parsing.
+            string wert = Convert.ToString(zelle, CultureInfo.GetCultureInfo(settings.culture));
             wert = wert.Replace("€", "");
             wert = wert.Trim();
             decimal d;
-            if (decimal.TryParse(wert, out d))
+            if (decimal.TryParse(wert, NumberStyles.Number, CultureInfo.GetCultureInfo(settings.culture), out d))
             {
                 return d;
             }

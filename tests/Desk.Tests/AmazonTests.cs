@@ -21,25 +21,27 @@ namespace Desk.Tests
                 + Line("15.03.2026", "302-1111111-1111111", "Order", "ItemPrice", "Principal", "100,00")
                 + Line("16.03.2026", "302-1111111-1111111", "Refund", "ItemPrice", "Principal", "-10,00")
                 + Line("16.03.2026", "302-1111111-1111111", "Order", "ItemFees", "Commission", "-15,00")
+                + Line("16.03.2026", "302-1111111-1111111", "Chargeback Refund", "ItemPrice", "Principal", "-5,00")
+                + Line("16.03.2026", "302-1111111-1111111", "Order", "ItemFees", "CSBAFee", "-1,00")
                 + Line("16.03.2026", "111-2222222-3333333", "Order", "ItemPrice", "Principal", "12,34")
                 + Line("17.03.2026", "", "Reserve", "x", "Current Reserve Amount", "-5,00")
                 + Line("17.03.2026", "", "Mystery", "x", "y", "7,50");
-            var result = SageDb.Import(new Amazon(), "amazon", "report.txt", report);
+            var result = SageDb.ImportFile(new Amazon(), "amazon", SageDb.Archived(SageDb.Temp("report.txt", report)), new { CSBA = "4910" });
 
             Assert.Null(result.Exception);
             var rows = SageDb.Rows(result.StapelID);
-            Assert.Equal(new[] { "D10000", "D10000", "4970", "1590", "1590" }, rows.Select(r => r.KontoHaben));
-            Assert.Equal(new[] { 41, 41, 295433, 521, 521 }, rows.Select(r => r.Attribut));
-            Assert.Equal(new[] { "Zahlungseingang", "Rückerstattung", "Commission", "Zahlungseingang", "Unbekannte Satzart" }, rows.Select(r => r.Buchungstext));
-            Assert.Equal(new[] { 100m, -10m, -15m, 12.34m, 7.5m }, rows.Select(r => r.Betrag));
+            Assert.Equal(new[] { "D10000", "D10000", "4970", "D10000", "4910", "1590", "1590" }, rows.Select(r => r.KontoHaben));
+            Assert.Equal(new[] { 41, 41, 295433, 41, 295433, 521, 521 }, rows.Select(r => r.Attribut));
+            Assert.Equal(new[] { "Zahlungseingang", "Rückerstattung", "Commission", "Rückerstattung", "CSBAFee", "Zahlungseingang", "Unbekannte Satzart" }, rows.Select(r => r.Buchungstext));
+            Assert.Equal(new[] { 100m, -10m, -15m, -5m, -1m, 12.34m, 7.5m }, rows.Select(r => r.Betrag));
             Assert.Equal("500001", rows[0].OPNummer);
             Assert.Equal(1, rows[0].Adresse);
-            Assert.True(string.IsNullOrEmpty(rows[3].OPNummer));
-            Assert.Equal(0, rows[3].Adresse);
+            Assert.True(string.IsNullOrEmpty(rows[5].OPNummer));
+            Assert.Equal(0, rows[5].Adresse);
             Assert.Equal(1, rows[0].KontoHabenTyp);
             Assert.Equal("9", rows[2].Steuercode);
             Assert.Equal("VH", rows[2].Steuerart);
-            Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(SageDb.LastFile), "Archiv", "report.txt")));
+            Assert.True(SageDb.MovedBesideArchived());
         }
 
         [Fact]
@@ -54,6 +56,18 @@ namespace Desk.Tests
             Assert.Equal(new[] { "1590", "1590" }, rows.Select(r => r.KontoHaben));
             Assert.Equal(new[] { 521, 521 }, rows.Select(r => r.Attribut));
             Assert.Equal("WKZ DIF D10000 Zahlungseingang", rows[0].Buchungstext);
+        }
+
+        [Fact]
+        public void LockedFirstDateStopsTheImport()
+        {
+            var result = SageDb.Import(new Amazon(), "amazon", "report.txt", Header
+                + Line("15.11.2025", "1", "Order", "ItemPrice", "Principal", "1,00")
+                + Line("15.03.2026", "2", "Order", "ItemPrice", "Principal", "2,00"));
+
+            Assert.Equal(-1, result.StapelID);
+            Assert.Equal("Periode gesperrt", result.Info);
+            Assert.Equal(0, SageDb.Stored(mandant));
         }
 
         [Theory]

@@ -32,7 +32,8 @@ namespace Desk.Tests
         [InlineData("saferpay", "D10000 4970 1590 4970", "41 521 521 521", "100 -1,9 20 -0,4")]
         public void ImportBooksPaymentFeeAndClearing(string example, string haben, string attribute, string betraege)
         {
-            var result = SageDb.Import(Create(example), example, "report.csv", definition: Definition);
+            string file = SageDb.Archived(SageDb.Temp("report.csv", SageDb.Example(example, "report.csv")));
+            var result = SageDb.ImportFile(Create(example), example, file, definition: Definition);
 
             Assert.Null(result.Exception);
             var rows = SageDb.Rows(result.StapelID);
@@ -40,7 +41,20 @@ namespace Desk.Tests
             Assert.Equal(attribute, string.Join(" ", rows.Select(r => r.Attribut)));
             Assert.Equal(betraege, string.Join(" ", rows.Select(r => r.Betrag.ToString("0.##"))));
             Assert.Equal("500001", rows[0].OPNummer);
-            Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(SageDb.LastFile), "Archiv", "report.csv")));
+            Assert.True(SageDb.MovedBesideArchived());
+        }
+
+        [Theory]
+        [InlineData("limango", "1590 1590")]
+        [InlineData("klarna", "D10000 4970 1590 1590")]
+        public void BookingDateOptionNoKeepsTheImportDate(string example, string haben)
+        {
+            var changes = new Newtonsoft.Json.Linq.JObject { ["BuchungsdatumAuswahl"] = "nein", ["AbZeichen"] = "2" };
+            var rows = SageDb.Rows(SageDb.Import(Create(example), example, "report.csv", changes: changes, definition: Definition).StapelID);
+
+            Assert.Equal(haben, string.Join(" ", rows.Select(r => r.KontoHaben)));
+            Assert.All(rows, r => Assert.Equal(new DateTime(2026, 3, 31), r.Buchungsdatum));
+            Assert.All(rows, r => Assert.Equal(r.Betrag, r.BetragEW));
         }
 
         [Fact]
@@ -86,15 +100,19 @@ namespace Desk.Tests
             return file;
         }
 
-        [Fact]
-        public void CdiscountBooksSaleFeesAndReturn()
+        [Theory]
+        [InlineData("de-DE", ",")]
+        [InlineData("en-US", ".")]
+        public void CdiscountBooksSaleFeesAndReturn(string culture, string komma)
         {
+            string B(string betrag) => betrag.Replace(",", komma) + " €";
             //                          A    B   C   D                      E   F    G             H         I   J        K        L        M         N
-            var result = SageDb.ImportFile(new Cdiscount(), "cdiscount", Workbook(
-                new object[] { "1", "", "", "302-1111111-1111111", "", "x", "15.03.2026", "100,00", "", "-1,00", "-2,00", "-3,00", "-10,00", "-0,50" },
-                new object[] { "2", "", "", "999", "", "x", "16.03.2026", "20,00" }));
+            var result = SageDb.ImportFile(new Cdiscount(), "cdiscount", SageDb.Archived(Workbook(
+                new object[] { "1", "", "", "302-1111111-1111111", "", "x", "15.03.2026", B("100,00"), "", B("-1,00"), B("-2,00"), B("-3,00"), B("-10,00"), B("-0,50") },
+                new object[] { "2", "", "", "999", "", "x", "16.03.2026", B("20,00") })), new { culture });
 
             Assert.Null(result.Exception);
+            Assert.True(SageDb.MovedBesideArchived());
             var rows = SageDb.Rows(result.StapelID);
             Assert.Equal("D10000 4970 4970 4970 D10000 4970 1590", string.Join(" ", rows.Select(r => r.KontoHaben)));
             Assert.Equal("100 -1 -2 -3 -10 -0,5 20", string.Join(" ", rows.Select(r => r.Betrag.ToString("0.##"))));

@@ -56,8 +56,10 @@ namespace Desk.Tests
         {
             AssertBookings(SageDb.Import(new PayOne(), "payone", "products.csv"), new[] { "4970", "1590" }, new[] { 521, 521 }, new[] { -0.35m, -9.9m });
             Assert.Equal("9", SageDb.Rows(ClearingBasicSitzung())[0].Steuercode);
-            AssertBookings(SageDb.Import(new PayOne(), "payone", "PAYONE_PAYOUT.csv", field: "VKWSWebZahlungTransID"),
+            string payoutFile = SageDb.Archived(SageDb.Temp("PAYONE_PAYOUT.csv", SageDb.Example("payone", "PAYONE_PAYOUT.csv")));
+            AssertBookings(SageDb.ImportFile(new PayOne(), "payone", payoutFile, field: "VKWSWebZahlungTransID"),
                 new[] { "D10000", "1590", "1590", "1590" }, new[] { 41, 521, 521, 521 }, new[] { 100m, -20m, -80m, 1m });
+            Assert.True(SageDb.MovedBesideArchived());
             var payout = SageDb.Rows(ClearingBasicSitzung());
             Assert.Equal(1, payout[0].Adresse);
             Assert.True(string.IsNullOrEmpty(payout[1].OPNummer));
@@ -79,8 +81,10 @@ namespace Desk.Tests
         [Fact]
         public void StripeChargeFeeAndUnmatched()
         {
-            AssertBookings(SageDb.Import(new Zahlungsart(), "stripe", "report.csv"),
-                new[] { "D10000", "1360", "1360", "1590", "1360" }, new[] { 41, 521, 521, 521, 521 }, new[] { 100m, 2.9m, -15m, 20m, 0.5m });
+            string report = SageDb.Example("stripe", "report.csv").Replace("\"100.00\"", "\"1,000.00\"").Replace("Bestellung 999-0000000-0000000", "Radar");
+            AssertBookings(SageDb.ImportFile(new Zahlungsart(), "stripe", SageDb.Archived(SageDb.Temp("report.csv", report))),
+                new[] { "D10000", "1360", "1360", "1590", "1360" }, new[] { 41, 521, 521, 521, 521 }, new[] { 1000m, 2.9m, -15m, 20m, 0.5m });
+            Assert.True(SageDb.MovedBesideArchived());
             var rows = SageDb.Rows(ClearingBasicSitzung());
             Assert.Equal(new[] { "MUSTER", "Kundengebühr", "Allgemeine Gebühr", "Zahlungseingang", "Kundengebühr" }, rows.Select(r => r.Buchungstext));
             Assert.Equal("500001", rows[0].OPNummer);

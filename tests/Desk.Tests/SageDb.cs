@@ -62,6 +62,19 @@ namespace Desk.Tests
 
         public static List<BuchungsTransferObject> Rows(int sitzung) => ClearingBuchungsautomat.LoadeBuchungenBySitzungsID(sitzung);
 
+        /// <summary>Puts a file of the same name into the Archiv folder beside the report, as an earlier import leaves it.</summary>
+        public static string Archived(string file)
+        {
+            Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(file), "Archiv"));
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(file), "Archiv", Path.GetFileName(file)), "alt");
+            return file;
+        }
+
+        /// <summary>The last report was moved into Archiv beside the file of the same name that was there before.</summary>
+        public static bool MovedBesideArchived() =>
+            !File.Exists(LastFile) && Directory.GetFiles(Path.Combine(Path.GetDirectoryName(LastFile), "Archiv")).Length == 2
+            && File.ReadAllText(Path.Combine(Path.GetDirectoryName(LastFile), "Archiv", Path.GetFileName(LastFile))) == "alt";
+
         public static string Temp(string name, string content)
         {
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());

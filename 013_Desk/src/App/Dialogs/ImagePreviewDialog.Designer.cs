@@ -54,7 +54,9 @@ namespace App.Dialogs
         {
             Bitmap bmp = null;
             MemoryStream ms = new MemoryStream(Convert.FromBase64String(value)) { Position = 0 };
-            bmp = (Bitmap)Bitmap.FromStream(ms);
+            // A copy, so that the image no longer needs the stream that is closed here.
+            using (Image image = Bitmap.FromStream(ms))
+                bmp = new Bitmap(image);
             ms.Close();
 
             return bmp;
@@ -69,6 +71,10 @@ namespace App.Dialogs
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing)
+            {
+                pictureEdit.Image?.Dispose();
             }
             base.Dispose(disposing);
         }

@@ -251,18 +251,20 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
                 // Verschieben in den Archiv-Ordner
                 string ImportDir = Path.Combine(Path.GetDirectoryName(Filename), "Archiv");
                 // Archiving happens only after every row is saved. An exception anywhere leaves
-                // the file in place, so it can be reimported. File.Move throws if an archive file
-                // with the same name already exists.
+                // the file in place, so it can be reimported. An archive file with the same name
+                // is kept, and this one gets the time of the import in front.
                 if (!Directory.Exists(ImportDir)) Directory.CreateDirectory(ImportDir);
-                File.Move(Filename, ImportDir + "\\" + Path.GetFileName(Filename));
+                string ImportTarget = ImportDir + "\\" + Path.GetFileName(Filename);
+                if (File.Exists(ImportTarget)) ImportTarget = ImportDir + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + Path.GetFileName(Filename);
+                File.Move(Filename, ImportTarget);
 
                 return new ParseImportFileResult(stapelID: ClearingBuchungsautomat.Sitzung, exception: null, info: null);
 
             }
             catch (Exception e)
             {
-                // Any exception, including a bad amount or a description that is too short, aborts
-                // the rest of the file. Bookings already saved stay in the session.
+                // Any exception, such as a bad amount, aborts the rest of the file. Bookings already
+                // saved stay in the session.
                 return new ParseImportFileResult(-1, e, null);
             }
         }
@@ -283,9 +285,9 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
 
             periode = BasicTools.Date2Periode(Convert.ToDateTime(line.created));
 
-            // Throws ArgumentOutOfRangeException when description is shorter than OrderIDLaenge,
-            // and NullReferenceException when it is null.
-            string orderID = line.description.Substring(line.description.Length - settings.OrderIDLaenge);
+            // The last OrderIDLaenge characters of the description, or all of a shorter one.
+            // Throws NullReferenceException when it is null.
+            string orderID = line.description.Substring(Math.Max(line.description.Length - settings.OrderIDLaenge, 0));
 
             Buchung.Buchungsmemo = line.balance_transaction_id;
             Buchung.SitzungsName = settings.SitzungName;
@@ -313,8 +315,6 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
             if (!BuchungValidator.checkWKZ(eBi))
             {
                 eBi.BelID = 0;
-                // Overwritten at line 524 in the unmatched branch, so this prefix never reaches
-                // the booking.
                 Buchung.Buchungstext = "WKZ DIF " + eBi.Rechnungsempfaenger + " " + Buchung.Buchungstext;
             }
 
@@ -323,7 +323,6 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
 
                 // Truncated to 20 characters to fit the document number field.
                 Buchung.Belegnummer = StringWithMaxLength(line.balance_transaction_id, 20);
-                Buchung.Buchungstext = "Zahlungseingang";
                 Buchung.KontoSoll = settings.Sachkonto;
                 Buchung.KontoSollTyp = 3;
                 Buchung.KontoHaben = settings.Klaerungskonto;
@@ -350,9 +349,7 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
                     Buchung.KontoSollTyp = 3;
                     Buchung.KontoHaben = eBi.Rechnungsempfaenger;
                     Buchung.KontoHabenTyp = 1;
-                    // This path ignores settings.culture. With a de-DE thread culture, "12.50"
-                    // becomes 12.50, and "1,234.50" becomes "1,234,50", which does not parse.
-                    Buchung.Betrag = Convert.ToDecimal(line.gross.Replace('.', ','));
+                    Buchung.Betrag = Convert.ToDecimal(line.gross, CultureInfo.GetCultureInfo(settings.culture));
                     Buchung.BetragEW = Buchung.Betrag;
                     Buchung.Attribut = 41;
 
