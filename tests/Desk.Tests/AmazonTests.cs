@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using Desk.Buchungsimport.PlugIn.Amazon;
 using Sagede.OfficeLine.Engine;
