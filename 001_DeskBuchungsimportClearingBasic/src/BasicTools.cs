@@ -5,6 +5,7 @@ using Sagede.OfficeLine.Rewe.Buchungsautomat;
 using Sagede.OfficeLine.Shared;
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace Desk.Buchungsimport.ClearingBasic
 {
@@ -398,6 +399,17 @@ namespace Desk.Buchungsimport.ClearingBasic
             {
                 return new ClearingBuchung.BelegInfo();
             }
+        }
+
+        /// <summary>
+        /// Where an imported report is moved in the archive folder: under its own name, or, when a
+        /// file of that name is archived there already, which is kept, with the time of the import
+        /// in front.
+        /// </summary>
+        public static string ArchivDatei(string Archiv, string Filename)
+        {
+            string ziel = Archiv + @"\" + Path.GetFileName(Filename);
+            return File.Exists(ziel) ? Archiv + @"\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + Path.GetFileName(Filename) : ziel;
         }
 
         /// <summary>

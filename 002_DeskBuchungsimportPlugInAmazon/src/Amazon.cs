@@ -523,9 +523,7 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                 if (!Directory.Exists(AkrivString)) Directory.CreateDirectory(AkrivString);
                 // The file is moved only after every line has been saved. A file of the same name
                 // archived before is kept, and this one gets the time of the import in front.
-                string Ziel = AkrivString + @"\" + Path.GetFileName(Filename);
-                if (File.Exists(Ziel)) Ziel = AkrivString + @"\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + Path.GetFileName(Filename);
-                File.Move(Filename, Ziel);
+                File.Move(Filename, BasicTools.ArchivDatei(AkrivString, Filename));
                 // Ende der Verarbeitung
                 return new ParseImportFileResult(ClearingBuchungsautomat.Sitzung, null, null);
             }

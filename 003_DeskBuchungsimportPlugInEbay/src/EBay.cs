@@ -279,9 +279,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
 
                 // A file of the same name archived before is kept, and this one gets the time of
                 // the import in front.
-                string ziel = archiv + "\\" + System.IO.Path.GetFileName(Filename);
-                if (File.Exists(ziel)) ziel = archiv + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + System.IO.Path.GetFileName(Filename);
-                System.IO.File.Move(Filename, ziel);
+                System.IO.File.Move(Filename, BasicTools.ArchivDatei(archiv, Filename));
 
                 return new ParseImportFileResult(ClearingBuchungsautomat.Sitzung, null, null);
             }
@@ -506,9 +504,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                 if (!Directory.Exists(archiv))
                     Directory.CreateDirectory(archiv);
 
-                string ziel = archiv + "\\" + System.IO.Path.GetFileName(Filename);
-                if (File.Exists(ziel)) ziel = archiv + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + System.IO.Path.GetFileName(Filename);
-                System.IO.File.Move(Filename, ziel);
+                System.IO.File.Move(Filename, BasicTools.ArchivDatei(archiv, Filename));
                 // The temporary file is written to the working directory, not next to the import
                 // file, so it is deleted here by that same relative name.
                 File.Delete(fileFiltered);

@@ -135,9 +135,7 @@ namespace Desk.Buchungsimport.PlugIn.Limango
             string archivFolder = Path.Combine(Path.GetDirectoryName(Filename), "Archiv");
             if (!Directory.Exists(archivFolder)) Directory.CreateDirectory(archivFolder);
 
-            string ziel = archivFolder + @"\" + Path.GetFileName(Filename);
-            if (File.Exists(ziel)) ziel = archivFolder + @"\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + Path.GetFileName(Filename);
-            File.Move(Filename, ziel);
+            File.Move(Filename, BasicTools.ArchivDatei(archivFolder, Filename));
 
 
             // A booking that could not be saved is reported with the session.

@@ -167,9 +167,7 @@ namespace Desk.Buchungsimport.PlugIn.Mollie
 
             // A file of the same name archived before, for example when a settlement file is
             // imported twice, is kept, and this one gets the time of the import in front.
-            string ziel = archiv + "\\" + Path.GetFileName(Filename);
-            if (File.Exists(ziel)) ziel = archiv + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + Path.GetFileName(Filename);
-            File.Move(Filename, ziel);
+            File.Move(Filename, BasicTools.ArchivDatei(archiv, Filename));
 
             return new ParseImportFileResult((int)ClearingBuchungsautomat.Sitzung, null, null);
         }

@@ -142,9 +142,7 @@ namespace Desk.Buchungsimport.PlugIn.myToys
             // import in front.
             String Archivordner = Path.Combine(Path.GetDirectoryName(Filename), "Archiv");
             if (!Directory.Exists(Archivordner)) Directory.CreateDirectory(Archivordner);
-            String Ziel = Archivordner+@"\"+ Path.GetFileName(Filename);
-            if (File.Exists(Ziel)) Ziel = Archivordner+@"\"+ DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + Path.GetFileName(Filename);
-            File.Move (Filename, Ziel);
+            File.Move (Filename, BasicTools.ArchivDatei(Archivordner, Filename));
 
             return new Buchungsimport.IPlugIn.ParseImportFileResult(ClearingBuchungsautomat.Sitzung, null, null);
         }

@@ -424,9 +424,7 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
                 string PathArchive = Path.Combine(Path.GetDirectoryName(Filename), "Archiv");
                 if (!Directory.Exists(PathArchive))
                     Directory.CreateDirectory(PathArchive);
-                string PathTarget = PathArchive + "\\" + Path.GetFileName(Filename);
-                if (File.Exists(PathTarget)) PathTarget = PathArchive + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + Path.GetFileName(Filename);
-                File.Move(Filename, PathTarget);
+                File.Move(Filename, BasicTools.ArchivDatei(PathArchive, Filename));
                 return new ParseImportFileResult(ClearingBuchungsautomat.Sitzung, null, null);
             }
             catch (Exception ex)

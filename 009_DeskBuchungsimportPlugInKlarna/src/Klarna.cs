@@ -206,9 +206,7 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
                 System.IO.Directory.CreateDirectory(archiv);
             // A file of the same name archived before is kept, and this one gets the time of the
             // import in front.
-            string ziel = archiv + "\\" + System.IO.Path.GetFileName(Filename);
-            if (System.IO.File.Exists(ziel)) ziel = archiv + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + System.IO.Path.GetFileName(Filename);
-            System.IO.File.Move(Filename, ziel);
+            System.IO.File.Move(Filename, BasicTools.ArchivDatei(archiv, Filename));
             return new ParseImportFileResult(ClearingBuchungsautomat.Sitzung, null, string.IsNullOrEmpty(errorMessage) ? null : errorMessage);
         }
         private void bucheCaptureRefund2(BuchungsTransferObject Buchung, ClearingBaseObject line)

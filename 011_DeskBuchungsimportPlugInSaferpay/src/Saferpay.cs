@@ -184,9 +184,7 @@ namespace Desk.Buchungsimport.PlugIn.Saferpay
             // archived before is kept, and this one gets the time of the import in front.
             string path = Path.Combine(Path.GetDirectoryName(Filename), "Archiv");
             if (!Directory.Exists(path)) Directory.CreateDirectory(path);
-            string target = path + "\\" + System.IO.Path.GetFileName(Filename);
-            if (File.Exists(target)) target = path + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + System.IO.Path.GetFileName(Filename);
-            File.Move(Filename, target);
+            File.Move(Filename, BasicTools.ArchivDatei(path, Filename));
 
 
             

@@ -188,9 +188,7 @@ namespace Desk.Buchungsimport.PlugIn.Cdiscount
                 //Originaldatei verschieben
                 // A file of the same name archived before is kept, and this one gets the time of
                 // the import in front.
-                string target = directory + "\\" + Path.GetFileName(Filename);
-                if (File.Exists(target)) target = directory + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + Path.GetFileName(Filename);
-                File.Move(Filename, target);
+                File.Move(Filename, BasicTools.ArchivDatei(directory, Filename));
 
                 // On success the session value from ClearingBuchungsautomat is returned; every
                 // failure path returns -1.

@@ -254,9 +254,7 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
                 // the file in place, so it can be reimported. An archive file with the same name
                 // is kept, and this one gets the time of the import in front.
                 if (!Directory.Exists(ImportDir)) Directory.CreateDirectory(ImportDir);
-                string ImportTarget = ImportDir + "\\" + Path.GetFileName(Filename);
-                if (File.Exists(ImportTarget)) ImportTarget = ImportDir + "\\" + DateTime.Now.ToString("yyyyMMddHHmmss") + "_" + Path.GetFileName(Filename);
-                File.Move(Filename, ImportTarget);
+                File.Move(Filename, BasicTools.ArchivDatei(ImportDir, Filename));
 
                 return new ParseImportFileResult(stapelID: ClearingBuchungsautomat.Sitzung, exception: null, info: null);
 
