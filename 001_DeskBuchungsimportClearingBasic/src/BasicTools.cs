@@ -193,13 +193,12 @@ namespace Desk.Buchungsimport.ClearingBasic
         {
             // The tax code is converted to a number before being put into the SQL condition, so
             // only its numeric value reaches the query.
-            var erg = _mandant.MainDevice.ConnectionAdoNet.Lookup.GetInt16("Steuerberechnung", "KHKSteuertabelle", "Steuercode = " + Steuercode.ToInt16());
-            return erg.ToInt16();
+            return _mandant.MainDevice.ConnectionAdoNet.Lookup.GetInt16("Steuerberechnung", "KHKSteuertabelle", "Steuercode = " + Steuercode.ToInt16());
         }
 
         public static int Date2Periode(DateTime datum)
         {
-            return (int)_mandant.PeriodenManager.Perioden.Date2Periode(datum.ToDateTime());
+            return (int)_mandant.PeriodenManager.Perioden.Date2Periode(datum);
         }
 
         /// <summary>

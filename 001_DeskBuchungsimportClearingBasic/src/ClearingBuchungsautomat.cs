@@ -165,7 +165,7 @@ namespace Desk.Buchungsimport.ClearingBasic
                 {11},'{12}',{13},{14},{15},
                 '{16}', '{17}', {18}, '{19}', '{20}', '{21}', '{22}', {23}, CONVERT(DATETIME,'{24}',104))",
                     mandant.Id, Sitzung, Buchung.Periode, EscapeSql(Buchung.KontoSoll), Buchung.KontoSollTyp, EscapeSql(Buchung.KontoHaben), Buchung.KontoHabenTyp
-                    , Buchung.Belegdatum, EscapeSql(Buchung.Belegnummer), EscapeSql(Buchung.Buchungstext), EscapeSql(Buchung.Buchungsmemo), ConversionHelper.ToString(Buchung.Betrag).Replace(',','.'), EscapeSql(Buchung.WKZ), ConversionHelper.ToString(Buchung.BetragEW).Replace(',','.'), Buchung.Attribut, Buchung.Adresse, EscapeSql(Buchung.OPNummer), EscapeSql(Convert.ToString(Buchung.OPZahlungskonditionInkassoart))
+                    , Buchung.Belegdatum, EscapeSql(Buchung.Belegnummer), EscapeSql(Buchung.Buchungstext), EscapeSql(Buchung.Buchungsmemo), ConversionHelper.ToString(Buchung.Betrag).Replace(',','.'), EscapeSql(Buchung.WKZ), ConversionHelper.ToString(Buchung.BetragEW).Replace(',','.'), Buchung.Attribut, Buchung.Adresse, EscapeSql(Buchung.OPNummer), EscapeSql(Buchung.OPZahlungskonditionInkassoart)
                     , ConversionHelper.ToString(Buchung.OPBetrag).Replace(',', '.'), EscapeSql(Buchung.errorCode), EscapeSql(Buchung.error), EscapeSql(Buchung.Steuerart), EscapeSql(Buchung.Steuercode), Buchung.Steuerberechnung, Buchung.Buchungsdatum);
 
                 mandant.MainDevice.ConnectionAdoNet.ExecuteNonQuery(Sql);
@@ -192,7 +192,7 @@ namespace Desk.Buchungsimport.ClearingBasic
         /// </summary>
         public static BuchungsTransferObject LoadBuchungsautomat(int Id)
         {
-            BuchungsTransferObject Correct = new BuchungsTransferObject();
+            BuchungsTransferObject Buchung = new BuchungsTransferObject();
             try
             {
                 string Sql = string.Format(@"SELECT ID, Mandant, Sitzung, Periode, KtoSoll, KtoSollTyp, KtoHaben, KtoHabenTyp, Belegdatum, Belegnummer, Buchungstext, Buchungsmemo, Buchungsbetrag, 
@@ -202,42 +202,42 @@ namespace Desk.Buchungsimport.ClearingBasic
                 using (var Reader = mandant.MainDevice.ConnectionAdoNet.ExecuteReader(Sql))
                 if (Reader.Read())
                 {
-                    Correct.ID = Reader.GetInt32("ID");
-                    Correct.Periode = Reader.GetInt32("Periode");
-                    Correct.Sitzung = Reader.GetInt32("Sitzung");
-                    Correct.KontoSoll = Reader.GetString("KtoSoll");
-                    Correct.KontoSollTyp = Reader.GetInt16("KtoSollTyp");
-                    Correct.KontoHaben = Reader.GetString("Ktohaben");
-                    Correct.KontoHabenTyp = Reader.GetInt16("KtohabenTyp");
-                    Correct.Belegdatum = Reader.GetDateTime("Belegdatum");
-                    Correct.Belegnummer = Reader.GetString("Belegnummer");
-                    Correct.Buchungstext = Reader.GetString("Buchungstext");
-                    Correct.Buchungsmemo = Reader.GetString("Buchungsmemo");
-                    Correct.Betrag = Reader.GetDecimal("Buchungsbetrag");
-                    Correct.WKZ = Reader.GetString("Buchungswaehrung");
-                    Correct.BetragEW = Reader.GetDecimal("Eigenwaehrungsbetrag");
-                    Correct.Attribut = Reader.GetInt32("Buchungsschluessel");
-                    Correct.Adresse = Reader.GetInt32("Adresse");
-                    Correct.Buchungsdatum = Reader.GetDateTime("Buchungsdatum");
-                    Correct.Steuerart = Reader.GetString("Steuerart");
-                    Correct.Steuercode = ConversionHelper.ToString(Reader.GetInt16("Steuercode"));
-                    Correct.Steuerberechnung = Reader.GetInt16("Steuerberechnung");
-                    Correct.error = Reader.GetString("error");
+                    Buchung.ID = Reader.GetInt32("ID");
+                    Buchung.Periode = Reader.GetInt32("Periode");
+                    Buchung.Sitzung = Reader.GetInt32("Sitzung");
+                    Buchung.KontoSoll = Reader.GetString("KtoSoll");
+                    Buchung.KontoSollTyp = Reader.GetInt16("KtoSollTyp");
+                    Buchung.KontoHaben = Reader.GetString("Ktohaben");
+                    Buchung.KontoHabenTyp = Reader.GetInt16("KtohabenTyp");
+                    Buchung.Belegdatum = Reader.GetDateTime("Belegdatum");
+                    Buchung.Belegnummer = Reader.GetString("Belegnummer");
+                    Buchung.Buchungstext = Reader.GetString("Buchungstext");
+                    Buchung.Buchungsmemo = Reader.GetString("Buchungsmemo");
+                    Buchung.Betrag = Reader.GetDecimal("Buchungsbetrag");
+                    Buchung.WKZ = Reader.GetString("Buchungswaehrung");
+                    Buchung.BetragEW = Reader.GetDecimal("Eigenwaehrungsbetrag");
+                    Buchung.Attribut = Reader.GetInt32("Buchungsschluessel");
+                    Buchung.Adresse = Reader.GetInt32("Adresse");
+                    Buchung.Buchungsdatum = Reader.GetDateTime("Buchungsdatum");
+                    Buchung.Steuerart = Reader.GetString("Steuerart");
+                    Buchung.Steuercode = ConversionHelper.ToString(Reader.GetInt16("Steuercode"));
+                    Buchung.Steuerberechnung = Reader.GetInt16("Steuerberechnung");
+                    Buchung.error = Reader.GetString("error");
                     // SitzungsName is looked up in the session table per row, not read from the
                     // holding row.
-                    Correct.SitzungsName = mandant.MainDevice.GenericConnection.Lookup.GetString("SitzungsName", "BRAVOVELClearingSitzungen", "Sitzung = " + Correct.Sitzung.ToString() + " AND Mandant = " + mandant.Id.ToString());
-                    Correct.OPNummer = Reader.GetString("OPNr");
+                    Buchung.SitzungsName = mandant.MainDevice.GenericConnection.Lookup.GetString("SitzungsName", "BRAVOVELClearingSitzungen", "Sitzung = " + Buchung.Sitzung.ToString() + " AND Mandant = " + mandant.Id.ToString());
+                    Buchung.OPNummer = Reader.GetString("OPNr");
                     // The OP fields are only read when an OP number is present, because their
                     // columns may be empty otherwise.
                     if (!string.IsNullOrEmpty(Reader.GetString("OPNr")))
                     {
-                        Correct.OPNummer = Reader.GetString("OPNr");
-                        Correct.OPBetrag = Reader.GetDecimal("OPBetrag");
-                        Correct.OPInkassoart = Reader.GetString("OPInkassoart");
-                        Correct.OPFaelligkeit = Reader.GetDateTime("OPFaelligkeit");
-                        Correct.OPDatum = Reader.GetDateTime("OPDatum");
+                        Buchung.OPNummer = Reader.GetString("OPNr");
+                        Buchung.OPBetrag = Reader.GetDecimal("OPBetrag");
+                        Buchung.OPInkassoart = Reader.GetString("OPInkassoart");
+                        Buchung.OPFaelligkeit = Reader.GetDateTime("OPFaelligkeit");
+                        Buchung.OPDatum = Reader.GetDateTime("OPDatum");
                     }
-                    return Correct;
+                    return Buchung;
                 }
                 return null;
             }
@@ -255,8 +255,7 @@ namespace Desk.Buchungsimport.ClearingBasic
         {
             try
             {
-                string Sql = "";
-                Sql = string.Format(@"DELETE FROM BRAVOVELBuchungsautomat WHERE Sitzung = {0} AND ISNULL(Tan, 0) = 0 AND Mandant = {1}", sitzungsID, mandant.Id);
+                string Sql = string.Format(@"DELETE FROM BRAVOVELBuchungsautomat WHERE Sitzung = {0} AND ISNULL(Tan, 0) = 0 AND Mandant = {1}", sitzungsID, mandant.Id);
                 mandant.MainDevice.ConnectionAdoNet.ExecuteNonQuery(Sql);
                 Sql = string.Format(@"DELETE FROM BRAVOVELClearingSitzungen WHERE Sitzung = {0} AND Mandant = {1}", sitzungsID, mandant.Id);
                 mandant.MainDevice.ConnectionAdoNet.ExecuteNonQuery(Sql);
@@ -284,41 +283,41 @@ namespace Desk.Buchungsimport.ClearingBasic
                 using (var Reader = mandant.MainDevice.ConnectionAdoNet.ExecuteReader(Sql))
                 while (Reader.Read())
                 {
-                    BuchungsTransferObject Correct = new BuchungsTransferObject();
-                    Correct.ID = Reader.GetInt32("ID");
-                    Correct.Periode = Reader.GetInt32("Periode");
-                    Correct.Sitzung = Reader.GetInt32("Sitzung");
-                    Correct.KontoSoll = Reader.GetString("KtoSoll");
-                    Correct.KontoSollTyp = Reader.GetInt16("KtoSollTyp");
-                    Correct.KontoHaben = Reader.GetString("Ktohaben");
-                    Correct.KontoHabenTyp = Reader.GetInt16("KtohabenTyp");
-                    Correct.Belegdatum = Reader.GetDateTime("Belegdatum");
-                    Correct.Belegnummer = Reader.GetString("Belegnummer");
-                    Correct.Buchungstext = Reader.GetString("Buchungstext");
-                    Correct.Buchungsmemo = Reader.GetString("Buchungsmemo");
-                    Correct.Betrag = Reader.GetDecimal("Buchungsbetrag");
-                    Correct.WKZ = Reader.GetString("Buchungswaehrung");
-                    Correct.BetragEW = Reader.GetDecimal("Eigenwaehrungsbetrag");
-                    Correct.Attribut = Reader.GetInt32("Buchungsschluessel");
-                    Correct.Adresse = Reader.GetInt32("Adresse");
-                    Correct.Buchungsdatum = Reader.GetDateTime("Buchungsdatum");
-                    Correct.Steuerart = Reader.GetString("Steuerart");
+                    BuchungsTransferObject Buchung = new BuchungsTransferObject();
+                    Buchung.ID = Reader.GetInt32("ID");
+                    Buchung.Periode = Reader.GetInt32("Periode");
+                    Buchung.Sitzung = Reader.GetInt32("Sitzung");
+                    Buchung.KontoSoll = Reader.GetString("KtoSoll");
+                    Buchung.KontoSollTyp = Reader.GetInt16("KtoSollTyp");
+                    Buchung.KontoHaben = Reader.GetString("Ktohaben");
+                    Buchung.KontoHabenTyp = Reader.GetInt16("KtohabenTyp");
+                    Buchung.Belegdatum = Reader.GetDateTime("Belegdatum");
+                    Buchung.Belegnummer = Reader.GetString("Belegnummer");
+                    Buchung.Buchungstext = Reader.GetString("Buchungstext");
+                    Buchung.Buchungsmemo = Reader.GetString("Buchungsmemo");
+                    Buchung.Betrag = Reader.GetDecimal("Buchungsbetrag");
+                    Buchung.WKZ = Reader.GetString("Buchungswaehrung");
+                    Buchung.BetragEW = Reader.GetDecimal("Eigenwaehrungsbetrag");
+                    Buchung.Attribut = Reader.GetInt32("Buchungsschluessel");
+                    Buchung.Adresse = Reader.GetInt32("Adresse");
+                    Buchung.Buchungsdatum = Reader.GetDateTime("Buchungsdatum");
+                    Buchung.Steuerart = Reader.GetString("Steuerart");
                     // Steuercode is stored as a smallint but carried as a string on the transfer
                     // object.
-                    Correct.Steuercode = ConversionHelper.ToString(Reader.GetInt16("Steuercode"));
-                    Correct.Steuerberechnung = Reader.GetInt16("Steuerberechnung");
-                    Correct.error = Reader.GetString("error");
-                    Correct.SitzungsName = mandant.MainDevice.GenericConnection.Lookup.GetString("SitzungsName", "BRAVOVELClearingSitzungen", "Sitzung = " + Correct.Sitzung.ToString() + " AND Mandant = " + mandant.Id.ToString());
-                    Correct.OPNummer = Reader.GetString("OPNr");
+                    Buchung.Steuercode = ConversionHelper.ToString(Reader.GetInt16("Steuercode"));
+                    Buchung.Steuerberechnung = Reader.GetInt16("Steuerberechnung");
+                    Buchung.error = Reader.GetString("error");
+                    Buchung.SitzungsName = mandant.MainDevice.GenericConnection.Lookup.GetString("SitzungsName", "BRAVOVELClearingSitzungen", "Sitzung = " + Buchung.Sitzung.ToString() + " AND Mandant = " + mandant.Id.ToString());
+                    Buchung.OPNummer = Reader.GetString("OPNr");
                     if (!string.IsNullOrEmpty(Reader.GetString("OPNr")))
                     {
-                        Correct.OPNummer = Reader.GetString("OPNr");
-                        Correct.OPBetrag = Reader.GetDecimal("OPBetrag");
-                        Correct.OPInkassoart = Reader.GetString("OPInkassoart");
-                        Correct.OPFaelligkeit = Reader.GetDateTime("OPFaelligkeit");
-                        Correct.OPDatum = Reader.GetDateTime("OPDatum");
+                        Buchung.OPNummer = Reader.GetString("OPNr");
+                        Buchung.OPBetrag = Reader.GetDecimal("OPBetrag");
+                        Buchung.OPInkassoart = Reader.GetString("OPInkassoart");
+                        Buchung.OPFaelligkeit = Reader.GetDateTime("OPFaelligkeit");
+                        Buchung.OPDatum = Reader.GetDateTime("OPDatum");
                     }
-                    Buchungen.Add(Correct);
+                    Buchungen.Add(Buchung);
                 }
                 return Buchungen;
             }
@@ -336,12 +335,11 @@ namespace Desk.Buchungsimport.ClearingBasic
         public static int BucheId(int Id)
         {
             int tan = 0;
-            BuchungsTransferObject buchung = new BuchungsTransferObject();
             string Sql = string.Format(@"SELECT * FROM BRAVOVELBuchungsautomat WHERE Id = {0} AND Mandant = {1} AND ISNULL(Tan, 0) = 0", Id, mandant.Id);
             using (var Reader = mandant.MainDevice.ConnectionAdoNet.ExecuteReader(Sql))
             if (Reader.Read())
             {
-                 buchung = LoadBuchungsautomat(Reader.GetInt32("Id"));
+                BuchungsTransferObject buchung = LoadBuchungsautomat(Reader.GetInt32("Id"));
                 ClearingBuchungsautomatRewe ClearingBuchungsautomatRewe = new ClearingBuchungsautomatRewe(mandant);
                 string error;
                 // An empty session name is passed here, unlike in BucheBuchungen.
@@ -379,8 +377,7 @@ namespace Desk.Buchungsimport.ClearingBasic
                     Id = buchung.ID;
                     ClearingBuchungsautomatRewe ClearingBuchungsautomatRewe = new ClearingBuchungsautomatRewe(mandant);
                     string error;
-                    string SitzungsName = buchung.SitzungsName;
-                    int tan = ClearingBuchungsautomatRewe.Save(buchung, false,SitzungsName,out error);
+                    int tan = ClearingBuchungsautomatRewe.Save(buchung, false,buchung.SitzungsName,out error);
                     if (tan > 0)
                     {
                         string SqlUpdate = string.Format(@"UPDATE BRAVOVELBuchungsautomat Set Tan = {0} WHERE Id = {1} AND Mandant = {2}", tan, buchung.ID, mandant.Id);
@@ -412,13 +409,11 @@ namespace Desk.Buchungsimport.ClearingBasic
         /// </summary>
         public static int BucheSitzung(int Sitzung)
         {
-            int tan = 0;
-            ClearingBuchung Correct = new ClearingBuchung();
             string Sql = string.Format(@"SELECT Id FROM BRAVOVELBuchungsautomat WHERE Sitzung = {0} AND Mandant = {1}", Sitzung, mandant.Id);
             using (var Reader = mandant.MainDevice.ConnectionAdoNet.ExecuteReader(Sql))
             while (Reader.Read())
             {
-                tan = BucheId(Reader.GetInt32("Id"));
+                BucheId(Reader.GetInt32("Id"));
             }
             return 0;
         }

@@ -60,7 +60,7 @@ namespace Desk.Buchungsimport.ClearingBasic
             // the EW amount.
             if (mandant.WaehrungsManager.IsFremdwaehrung(Buchung.WKZ, -1))
             {
-                Waehrung Waehrung = mandant.WaehrungsManager.GetWaehrung(Convert.ToString(Buchung.WKZ));
+                Waehrung Waehrung = mandant.WaehrungsManager.GetWaehrung(Buchung.WKZ);
                 double Rate = ConversionHelper.ToDouble(Waehrung.GetRate(mandant.Id, Buchung.Periode));
 
                 // A rate of 0 would yield a zero home amount, so the booking is rejected instead.
@@ -135,7 +135,7 @@ namespace Desk.Buchungsimport.ClearingBasic
             if (!string.IsNullOrEmpty(Buchung.OPNummer))
             {
                 OPPosition OPPosition = Transaktion.Buchung.OPPositionen.Add();
-                OPPosition.Betrag = Convert.ToDecimal(Buchung.Betrag);
+                OPPosition.Betrag = Buchung.Betrag;
                 OPPosition.OPNummer = Buchung.OPNummer;
                 OPPosition.Zahlungskondition.Inkassoart = Buchung.OPInkassoart;
                 // Both branches assign the same value, so the due date always equals

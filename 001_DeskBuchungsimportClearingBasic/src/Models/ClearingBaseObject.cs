@@ -10,7 +10,7 @@ namespace Desk.Buchungsimport.ClearingBasic.Models
     {
         public int Id;
         public int Position;
-        public string Buchunsart;
+        public string Buchungsart;
         public string Buchungstext;
         public decimal Betrag;
         public string Belegnummer;

@@ -41,8 +41,7 @@ namespace Desk.Buchungsimport.ClearingBasic.Transformatoren
         /// <param name="_Zeile">Datenzeile aus CSV</param>
         public ClearingBaseObject Transform( List<string> _Zeile, ImportFileConfig _jsonConfig)
         {
-            var retObj = Transform(_Zeile, _jsonConfig, "de");
-            return retObj;
+            return Transform(_Zeile, _jsonConfig, "de");
         }
         /// <summary>
         /// A null or empty culture falls back to "de". The culture affects only how amounts are
@@ -94,7 +93,6 @@ namespace Desk.Buchungsimport.ClearingBasic.Transformatoren
                 clearingObj.User = _jsonConfig.User >= 0 ?  _Zeile[_jsonConfig.User] : "" ;
                 clearingObj.Description = _jsonConfig.Description >= 0 ? _Zeile[_jsonConfig.Description] : "";
                 clearingObj.CurrencyCode = _jsonConfig.Currencycode >= 0 ? _Zeile[_jsonConfig.Currencycode] : "";
-                clearingObj.Context = _Zeile.ToString();
                 // Keeps the whole raw row as "a, b, c" so the record can be traced back to its
                 // source line.
                 clearingObj.Context = string.Join(", ", _Zeile.ToArray());

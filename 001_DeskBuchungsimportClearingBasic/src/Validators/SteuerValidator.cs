@@ -9,12 +9,12 @@ namespace Desk.Buchungsimport.ClearingBasic.Validators
     /// </summary>
     public static  class SteuerValidator
     {
-        public static bool validate(string GebuehMitSteuerBuchen, string Steuercode, out string error)
+        public static bool validate(string GebuehrMitSteuerBuchen, string Steuercode, out string error)
         {
             error = string.Empty;
             StringBuilder sb = new StringBuilder();
             // A null or empty setting fails at once, and the tax code is not looked at.
-            if (string.IsNullOrEmpty(GebuehMitSteuerBuchen))
+            if (string.IsNullOrEmpty(GebuehrMitSteuerBuchen))
             {
                 sb.AppendLine("Einstellung Gebühr mit Steuer buchen muss angegeben werden !");
                 error = sb.ToString();
@@ -23,14 +23,13 @@ namespace Desk.Buchungsimport.ClearingBasic.Validators
             else
             {
                 // Upper-casing makes "ja", "Ja" and "JA" all accepted, and the same for "nein".
-                var t1 = GebuehMitSteuerBuchen.ToUpper() == "JA" || GebuehMitSteuerBuchen.ToUpper() == "NEIN" ? true : false;
-                if(!t1){
+                if(!(GebuehrMitSteuerBuchen.ToUpper() == "JA" || GebuehrMitSteuerBuchen.ToUpper() == "NEIN")){
                     sb.AppendLine("Einstellung Gebühr mit Steuer buchen muss mit ja oder nein angegeben werden !");
                     error = sb.ToString();
                     return false;
                 }
                 // Only "ja" needs a tax code. With "nein", an empty tax code still passes.
-                if (GebuehMitSteuerBuchen.ToUpper() == "JA")
+                if (GebuehrMitSteuerBuchen.ToUpper() == "JA")
                     if (string.IsNullOrEmpty(Steuercode))
                     {
                         sb.AppendLine("Wenn mit Steuer gebucht werden soll muss auch ein Steruercode angegeben werden !");
