@@ -318,7 +318,6 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                             }
                             if (!ret)
                             {
-                                ret = false;
                                 var sub = new BuchungsTransferObject();
                                 bucheNichtZugeordneterUmsatz(sub, line, "Nicht zugeordnet");
                                 ClearingBuchungsautomat.save(sub, log);
@@ -408,9 +407,9 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                             if(line.amounttype == "other-transaction" && line.amountdescription == "StorageRenewalBilling" 
                                || line.amounttype == "other-transaction" && line.amountdescription == "Storage Fee")
                             {
-                                BuchungsTransferObject subSchadenerstattung = new BuchungsTransferObject();
-                                bucheGebuehr(subSchadenerstattung, line, GebuehrArt.Storage);
-                                ClearingBuchungsautomat.save(subSchadenerstattung, log);
+                                BuchungsTransferObject subbucheGebuehr = new BuchungsTransferObject();
+                                bucheGebuehr(subbucheGebuehr, line, GebuehrArt.Storage);
+                                ClearingBuchungsautomat.save(subbucheGebuehr, log);
                                 ret = true;
                             }
                             if(line.amounttype == "other-transaction" && line.amountdescription == "RemovalComplete"
@@ -519,11 +518,11 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                             break;
                     }
                 }
-                String AkrivString = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Filename), "Archiv");
-                if (!Directory.Exists(AkrivString)) Directory.CreateDirectory(AkrivString);
+                String Archiv = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(Filename), "Archiv");
+                if (!Directory.Exists(Archiv)) Directory.CreateDirectory(Archiv);
                 // The file is moved only after every line has been saved. A file of the same name
                 // archived before is kept, and this one gets the time of the import in front.
-                File.Move(Filename, BasicTools.ArchivDatei(AkrivString, Filename));
+                File.Move(Filename, BasicTools.ArchivDatei(Archiv, Filename));
                 // Ende der Verarbeitung
                 return new ParseImportFileResult(ClearingBuchungsautomat.Sitzung, null, null);
             }
@@ -569,10 +568,10 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
 			if (binfo.BelID == 0 || !string.IsNullOrEmpty(binfo.error))
             {
                 Buchung.KontoSoll        = settings.Sachkonto;
-                Buchung.KontoSollTyp     = 3;
+                Buchung.KontoSollTyp     = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben       = settings.Klaerungskonto;
-                Buchung.KontoHabenTyp    = 3;
-                Buchung.Attribut         = 521;
+                Buchung.KontoHabenTyp    = (short)BuchungsKontotyp.Sachkonto;
+                Buchung.Attribut         = (int)BuchungTransferObjektAttribut.klaerung;
 				if(!string.IsNullOrEmpty(binfo.error))
                 {
                     Buchung.errorCode       = binfo.errorCode;
@@ -587,19 +586,19 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
                 if (line.transactiontype == "Order")
                 {
                     Buchung.KontoSoll    = settings.Sachkonto;
-                    Buchung.KontoSollTyp = 3;
+                    Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                     Buchung.KontoHaben       = binfo.Rechnungsempfaenger;
-                    Buchung.KontoHabenTyp    = 1;
-                    Buchung.Attribut         = 41;
+                    Buchung.KontoHabenTyp    = (short)BuchungsKontotyp.Debitor;
+                    Buchung.Attribut         = (int)BuchungTransferObjektAttribut.OP;
                 }
                 if (line.transactiontype == "Refund" || line.transactiontype == "Chargeback Refund")
                 {
                     Buchung.KontoSoll    = settings.Sachkonto;
-                    Buchung.KontoSollTyp     = 3;
+                    Buchung.KontoSollTyp     = (short)BuchungsKontotyp.Sachkonto;
                     Buchung.KontoHaben       = binfo.Rechnungsempfaenger;
-                    Buchung.KontoHabenTyp    = 1;
+                    Buchung.KontoHabenTyp    = (short)BuchungsKontotyp.Debitor;
                     Buchung.Buchungstext     = "Rückerstattung";
-                    Buchung.Attribut         = 41;
+                    Buchung.Attribut         = (int)BuchungTransferObjektAttribut.OP;
                 }
 				Buchung.OPNummer         = binfo.BelegnummerFormatiert; 
 				// The open-item fields (amount, collection type, due date and date) are only
@@ -608,7 +607,7 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
 				if (string.IsNullOrEmpty( BasicTools.GetOPNummer( binfo.FibuTan ) )) 
 				{
 					Buchung.OPNummer         = binfo.BelegnummerFormatiert;
-					Buchung.OPBetrag         = Convert.ToDecimal(Buchung.Betrag, CultureInfo.GetCultureInfo(settings.culture)); 
+					Buchung.OPBetrag         = Buchung.Betrag;
 					Buchung.OPNummer         = binfo.BelegnummerFormatiert;
 					Buchung.OPInkassoart     = settings.OPInkassoart;
 					Buchung.OPFaelligkeit    = DateTime.Now;
@@ -639,10 +638,10 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
             Buchung.Belegdatum      = Convert.ToDateTime(line.posteddate);
             Buchung.Buchungsdatum   = _Buchungsdatum;
             Buchung.KontoSoll       = settings.Sachkonto;
-            Buchung.KontoSollTyp    = 3;
+            Buchung.KontoSollTyp    = (short)BuchungsKontotyp.Sachkonto;
             Buchung.KontoHaben      = settings.Klaerungskonto;
-            Buchung.KontoHabenTyp   = 3; 
-            Buchung.Attribut        = 521;
+            Buchung.KontoHabenTyp   = (short)BuchungsKontotyp.Sachkonto; 
+            Buchung.Attribut        = (int)BuchungTransferObjektAttribut.klaerung;
         }
         private void bucheSchadenerstattung( BuchungsTransferObject Buchung, DataAmazon line, string Buchungstext)
         {
@@ -661,10 +660,10 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
 			Buchung.Belegdatum      = Convert.ToDateTime(line.posteddate);
             Buchung.Buchungsdatum   = _Buchungsdatum;
 			Buchung.KontoSoll       = settings.Sachkonto;
-			Buchung.KontoSollTyp    = 3;
+			Buchung.KontoSollTyp    = (short)BuchungsKontotyp.Sachkonto;
 			Buchung.KontoHaben      = settings.Schadenerstattungen;
-			Buchung.KontoHabenTyp   = 3; 
-			Buchung.Attribut        = 521; // nicht zugeordnete Zahlung
+			Buchung.KontoHabenTyp   = (short)BuchungsKontotyp.Sachkonto; 
+			Buchung.Attribut        = (int)BuchungTransferObjektAttribut.klaerung; // nicht zugeordnete Zahlung
         }
         /// <summary>
         /// Books a fee line to the account chosen by gebuehrArt. Tax is added when the settings ask
@@ -686,7 +685,7 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
             }
 			Buchung.WKZ = waehrung;
 			Buchung.SitzungsName = settings.SitzungName;
-            Buchung.Buchungsmemo = Convert.ToString(line.orderid); 
+            Buchung.Buchungsmemo = line.orderid;
 			Buchung.Buchungstext = line.amountdescription; 
             if(line.amounttype == "CouponRedemptionFee") Buchung.Buchungstext = "CouponRedemptionFee";
 			// Like the other helpers, the document number is cut to 20 characters. For example, a
@@ -697,7 +696,7 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
 			Buchung.Belegdatum = Convert.ToDateTime(line.posteddate);
 			Buchung.Buchungsdatum = _Buchungsdatum;
 			Buchung.KontoSoll = settings.Sachkonto;
-			Buchung.KontoSollTyp = 3;
+			Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
             // Only the credit account, the amount and sometimes the text depend on the fee type.
             // The debit side is always the Sachkonto.
             switch (gebuehrArt)
@@ -764,8 +763,8 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
             // 295433 in that branch; the 521 assigned first is overwritten.
             if(settings.GebuehrMitSteuerBuchen.ToUpper() == "JA")
             {
-                Buchung.KontoHabenTyp   = 3;
-                Buchung.Attribut        = 521;		
+                Buchung.KontoHabenTyp   = (short)BuchungsKontotyp.Sachkonto;
+                Buchung.Attribut        = (int)BuchungTransferObjektAttribut.klaerung;		
                 Buchung.Steuerart       = "VH";
                 Buchung.Steuerberechnung= BasicTools.GetSteuerberechnung(settings.Steuercode);
                 Buchung.Steuercode      = settings.Steuercode;
@@ -773,8 +772,8 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
             }
             else
             {
-                Buchung.KontoHabenTyp = 3;
-                Buchung.Attribut = 521;                
+                Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+                Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;                
             }
         }
         /// <summary>
@@ -798,8 +797,7 @@ namespace Desk.Buchungsimport.PlugIn.Amazon
         }
         private string Data2String(DataAmazon line)
         {
-            string ret = "";
-            return ret;
+            return "";
         }
 		#endregion
     }
