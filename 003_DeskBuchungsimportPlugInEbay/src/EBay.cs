@@ -14,7 +14,6 @@ using Desk.Buchungsimport.Tools;
 using Desk.Buchungsimport.ClearingBasic.Models;
 using Desk.Buchungsimport.Core;
 using Desk.Buchungsimport.ClearingBasic.Transformatoren;
-using Buchungsdefinition = Desk.Buchungsimport.ClearingBasic.Models.Buchungsdefinition;
 
 namespace Desk.Buchungsimport.PlugIn.Ebay
 {
@@ -118,8 +117,6 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                 var csvHelper = new CSVManager.CSVManager(Filename, importConfig.Delimiter, importConfig.DataStartLine);
                 var records = csvHelper.Parse();
 
-                Buchungsdefinition buchung = new Buchungsdefinition();
-                List<Buchungsdefinition> bdList = new List<Buchungsdefinition>();
                 // Opens the booking session once per file. Every save2 below writes into it, and
                 // its Sitzung number is what a successful run returns.
                 ClearingBuchungsautomat.Init("", Filename, Name, settings.SitzungName);
@@ -130,11 +127,10 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                     anzahlZeilen++;
 
                     var tbo = new TransformToBaseObject();
-                    ClearingBaseObject line = new ClearingBaseObject();
                     // Umlauts in the date column are replaced before the culture-based transform
                     // parses that column.
                     gls[importConfig.TransactionDate] = gls[importConfig.TransactionDate].Replace('ä', 'a');
-                    line = tbo.Transform(gls, importConfig, settings.culture);
+                    ClearingBaseObject line = tbo.Transform(gls, importConfig, settings.culture);
 
                     // The flags are reset for every row, so the clearing decision below only looks
                     // at the bookings of the current row.
@@ -297,7 +293,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
         public ParseImportFileResult ParseImportFile(string Filename, DateTime Buchungsdatum)
         {
             Logger.LogInformation($"Starte Import Ebay Version {plugInVersion}");
-            List<DataEbay> AummulateData = new List<DataEbay>();
+            List<DataEbay> AccumulatedData = new List<DataEbay>();
             string message = String.Empty;
             int zeile = 0;
             // In this path the booking date comes from the caller and is used for every booking of
@@ -352,7 +348,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                 // EnforceCsvColumnAttribute maps the columns by the attributes on DataEbay.
                 // IgnoreUnknownColumns lets extra columns through the read, but the header check
                 // above has already demanded the exact column list.
-                CsvFileDescription inputFileDescriptionPapps = new CsvFileDescription
+                CsvFileDescription inputFileDescription = new CsvFileDescription
                 {
                     EnforceCsvColumnAttribute = true,
                     SeparatorChar = ';',
@@ -363,17 +359,16 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                 };
 
                 CsvContext cc = new CsvContext();
-                CsvContext cc2 = new CsvContext();
 
                 // ToList forces the whole file to be read here, so a malformed row throws before
                 // any booking is saved.
-                AummulateData = cc.Read<DataEbay>(fileFiltered, inputFileDescriptionPapps).ToList();
+                AccumulatedData = cc.Read<DataEbay>(fileFiltered, inputFileDescription).ToList();
                 #endregion
 
                 ClearingBuchungsautomat.Init(headLine, Filename, Name, settings.SitzungName);
 
                 //Zeiträume prüfen
-                List<string> tempDateList = AummulateData.Select(c => c.Transaktionsdatum).Distinct().ToList();
+                List<string> tempDateList = AccumulatedData.Select(c => c.Transaktionsdatum).Distinct().ToList();
                 string errDates;
                 // All distinct transaction dates must fall into periods accepted by checkPerioden.
                 // If one fails, nothing is booked and the message lists the dates.
@@ -387,7 +382,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                 bool gebuehrGebucht = false;
                 bool internationaleGebuehrGebucht = false;
                 bool bestellNummerVorhanden = false;
-                foreach (DataEbay line in AummulateData)
+                foreach (DataEbay line in AccumulatedData)
                 {
                     bestellungGebucht = false;
                     gebuehrGebucht = false;
@@ -551,8 +546,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
             sr.Close();
 
             // schreibe nur den Teil ohne die HEAD-Zeilen ab Zeile 10
-            string fileFiltered = ExportToFile(content, filename);
-            return fileFiltered;
+            return ExportToFile(content, filename);
         }
 
         /// <summary>
@@ -564,9 +558,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
         {
             try
             {
-                string aktDatum = DateTime.Now.ToString("yyyy-dd-M--HH-mm-ss");
-                String Dateiname = "";
-                Dateiname = System.IO.Path.GetFileNameWithoutExtension(filename) + "tmp" + ".csv";
+                String Dateiname = System.IO.Path.GetFileNameWithoutExtension(filename) + "tmp" + ".csv";
                 System.IO.File.WriteAllText(Dateiname, outfile.ToString(), System.Text.Encoding.UTF8);
                 return Dateiname;
             }
@@ -598,7 +590,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
             else
             {
                 exMessage.Add("Warnung: Funktion bucheCaptureRefund. Transaktionsbetrag ist kein Betrag (Zahl) bei " + line.Bestellnummer);
-                Logger.LogInformation("Warnung Ebay Version 9.0.0.20 bucheNichtZugeordneterUmsatz. Transaktionsbetrag ist kein Betrag (Zahl)");
+                Logger.LogInformation("Warnung Ebay Version " + plugInVersion + " bucheNichtZugeordneterUmsatz. Transaktionsbetrag ist kein Betrag (Zahl)");
                 Buchung.errorCode = "101";
                 Buchung.error = "Transaktionsbetrag ist kein Betrag (Zahl)";
                 Buchung.Betrag = 0;
@@ -621,10 +613,10 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
             if ((BelID.BelID == 0) || (BelID.WKZ != line.Transaktionswährung))
             {
                 Buchung.KontoSoll = settings.SachkontoEbay;
-                Buchung.KontoSollTyp = 3;
+                Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben = settings.SachkontoKlaerung;
-                Buchung.KontoHabenTyp = 3;
-                Buchung.Attribut = 521;
+                Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+                Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
             }
             else
             {
@@ -636,10 +628,10 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                     Buchung.Buchungstext = "Rückerstattung";
                 }
                 Buchung.KontoSoll = settings.SachkontoEbay;
-                Buchung.KontoSollTyp = 3;
+                Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben = BelID.Rechnungsempfaenger;
-                Buchung.KontoHabenTyp = 1;
-                Buchung.Attribut = 41;
+                Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Debitor;
+                Buchung.Attribut = (int)BuchungTransferObjektAttribut.OP;
 
                 // An invoice not yet passed to Fibu still gets booked to the debtor, but it is
                 // flagged with errorCode 100.
@@ -656,7 +648,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                 if (string.IsNullOrEmpty(BasicTools.GetOPNummer(BelID.FibuTan)))
                 {
                     Buchung.OPNummer = BelID.BelegnummerFormatiert;
-                    Buchung.OPBetrag = Convert.ToDecimal(Buchung.Betrag);
+                    Buchung.OPBetrag = Buchung.Betrag;
                     Buchung.OPNummer = BelID.BelegnummerFormatiert;
                     Buchung.OPFaelligkeit = DateTime.Now;
                     Buchung.OPDatum = DateTime.Now;
@@ -671,7 +663,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
         private void bucheCaptureRefund2(BuchungsTransferObject Buchung, ClearingBaseObject line)
         {
             int Periode = 0;
-            Periode = BasicTools.Date2Periode(Convert.ToDateTime(line.TransactionDate));
+            Periode = BasicTools.Date2Periode(line.TransactionDate);
             ClearingBuchung.BelegInfo BelID = BasicTools.GetBelIDByOrderID(line.OrderNumber, TransactionIDFieldName);
             Buchung.SitzungsName = settings.SitzungName;
             Buchung.Buchungsmemo = line.OrderNumber + " " + line.User;
@@ -680,7 +672,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
             Buchung.Betrag = line.Amount;
             Buchung.BetragEW = Buchung.Betrag;
             Buchung.Periode = Periode;
-            Buchung.Belegdatum = Convert.ToDateTime(line.TransactionDate);
+            Buchung.Belegdatum = line.TransactionDate;
             Buchung.Buchungsdatum = _buchungsDatum;
 
             // bei Valuta Abweichung ist BelID = 0
@@ -693,10 +685,10 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
             if ((BelID.BelID == 0) || (BelID.WKZ != line.CurrencyCode))
             {
                 Buchung.KontoSoll = settings.SachkontoEbay;
-                Buchung.KontoSollTyp = 3;
+                Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben = settings.SachkontoKlaerung;
-                Buchung.KontoHabenTyp = 3;
-                Buchung.Attribut = 521;
+                Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+                Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
             }
             else
             {
@@ -706,10 +698,10 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                     Buchung.Buchungstext = "Rückerstattung";
                 }
                 Buchung.KontoSoll = settings.SachkontoEbay;
-                Buchung.KontoSollTyp = 3;
+                Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben = BelID.Rechnungsempfaenger;
-                Buchung.KontoHabenTyp = 1;
-                Buchung.Attribut = 41;
+                Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Debitor;
+                Buchung.Attribut = (int)BuchungTransferObjektAttribut.OP;
 
                 if (BelID.FibuTan == 0)
                 {
@@ -722,7 +714,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                 if (string.IsNullOrEmpty(BasicTools.GetOPNummer(BelID.FibuTan)))
                 {
                     Buchung.OPNummer = BelID.BelegnummerFormatiert;
-                    Buchung.OPBetrag = Convert.ToDecimal(Buchung.Betrag);
+                    Buchung.OPBetrag = Buchung.Betrag;
                     Buchung.OPNummer = BelID.BelegnummerFormatiert;
                     Buchung.OPFaelligkeit = DateTime.Now;
                     Buchung.OPDatum = DateTime.Now;
@@ -747,7 +739,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
             Buchung.Belegdatum = Convert.ToDateTime(line.Transaktionsdatum);
             Buchung.Buchungsdatum = _buchungsDatum;
             Buchung.KontoSoll = settings.SachkontoEbay;
-            Buchung.KontoSollTyp = 3;
+            Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
             Buchung.KontoHaben = settings.SachkontoGebuehr;
 
             decimal d = 0;
@@ -758,7 +750,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                 else
                 {
                     exMessage.Add("Warnung: Funktion bucheGebuehr. Fixer_Anteil_der_Verkaufsprovision ist kein Betrag (Zahl) bei " + line.Bestellnummer);
-                    Logger.LogInformation("Warnung Ebay Version 9.0.0.20 bucheNichtZugeordneterUmsatz. Fixer_Anteil_der_Verkaufsprovision ist kein Betrag (Zahl)");
+                    Logger.LogInformation("Warnung Ebay Version " + plugInVersion + " bucheNichtZugeordneterUmsatz. Fixer_Anteil_der_Verkaufsprovision ist kein Betrag (Zahl)");
                     Buchung.errorCode = "101";
                     Buchung.error = "Fixer_Anteil_der_Verkaufsprovision ist kein Betrag (Zahl)";
                     Buchung.Betrag = 0;
@@ -772,7 +764,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                 else
                 {
                     exMessage.Add("Warnung: Funktion bucheGebuehr. Variabler_Anteil_der_Verkaufsprovision ist kein Betrag (Zahl) bei " + line.Bestellnummer);
-                    Logger.LogInformation("Warnung Ebay Version 9.0.0.20 bucheNichtZugeordneterUmsatz. Variabler_Anteil_der_Verkaufsprovision ist kein Betrag (Zahl)");
+                    Logger.LogInformation("Warnung Ebay Version " + plugInVersion + " bucheNichtZugeordneterUmsatz. Variabler_Anteil_der_Verkaufsprovision ist kein Betrag (Zahl)");
                     Buchung.errorCode = "101";
                     Buchung.error = "Variabler_Anteil_der_Verkaufsprovision ist kein Betrag (Zahl)";
                     Buchung.Betrag = 0;
@@ -787,15 +779,15 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                 else
                 {
                     exMessage.Add("Warnung: Funktion bucheGebuehr. Internationale_Gebuehr ist kein Betrag (Zahl) bei " + line.Bestellnummer);
-                    Logger.LogInformation("Warnung Ebay Version 9.0.0.20 bucheNichtZugeordneterUmsatz. Internationale_Gebuehr ist kein Betrag (Zahl)");
+                    Logger.LogInformation("Warnung Ebay Version " + plugInVersion + " bucheNichtZugeordneterUmsatz. Internationale_Gebuehr ist kein Betrag (Zahl)");
                     Buchung.errorCode = "101";
                     Buchung.error = "Internationale_Gebuehr ist kein Betrag (Zahl)";
                     Buchung.Betrag = 0;
                 }
             }
 
-            Buchung.KontoHabenTyp = 3;
-            Buchung.Attribut = 521;
+            Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+            Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
         }
 
         /// <summary>
@@ -806,16 +798,16 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
         private void bucheGebuehr2(BuchungsTransferObject Buchung, ClearingBaseObject line, Int16 Art)
         {
             int Periode = 0;
-            Periode = BasicTools.Date2Periode(Convert.ToDateTime(line.TransactionDate));
+            Periode = BasicTools.Date2Periode(line.TransactionDate);
             string Buchungstext = "Ebay Gebühr";
             Buchung.Buchungsmemo = line.Description + " " + line.OrderNumber;
             Buchung.Buchungstext = Buchungstext;
             Buchung.Belegnummer = line.OrderNumber;
             Buchung.Periode = Periode;
-            Buchung.Belegdatum = Convert.ToDateTime(line.TransactionDate);
+            Buchung.Belegdatum = line.TransactionDate;
             Buchung.Buchungsdatum = _buchungsDatum;
             Buchung.KontoSoll = settings.SachkontoEbay;
-            Buchung.KontoSollTyp = 3;
+            Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
             Buchung.KontoHaben = settings.SachkontoGebuehr;
 
             if (Art == 1)
@@ -850,8 +842,8 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
                 Buchung.Betrag = line.Amount5;
             }
 
-            Buchung.KontoHabenTyp = 3;
-            Buchung.Attribut = 521;
+            Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+            Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
 
             // The comparison ignores case, so "ja" and "Ja" also enable tax. The value must not be
             // null, because ToUpper is called on it.
@@ -879,12 +871,12 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
             Buchung.Belegdatum = Convert.ToDateTime(line.Transaktionsdatum);
             Buchung.Buchungsdatum = _buchungsDatum;
             Buchung.KontoSoll = settings.SachkontoEbay;
-            Buchung.KontoSollTyp = 3;
+            Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
             Buchung.KontoHaben = settings.SachkontoAndereGebuehr;
             // Transaktionsbetrag
             Buchung.Betrag = Convert.ToDecimal(line.Betrag);
-            Buchung.KontoHabenTyp = 3;
-            Buchung.Attribut = 521;
+            Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+            Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
         }
 
 
@@ -909,7 +901,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
             else
             {
                 exMessage.Add("Warnung: Funktion bucheNichtZugeordneterUmsatz. Transaktionsbetrag ist kein Betrag (Zahl) bei " + line.Bestellnummer);
-                Logger.LogInformation("Warnung Ebay Version 9.0.0.20 bucheNichtZugeordneterUmsatz. Transaktionsbetrag ist kein Betrag (Zahl)");
+                Logger.LogInformation("Warnung Ebay Version " + plugInVersion + " bucheNichtZugeordneterUmsatz. Transaktionsbetrag ist kein Betrag (Zahl)");
                 Buchung.errorCode = "101";
                 Buchung.error = "Transaktionsbetrag ist kein Betrag (Zahl)";
             }
@@ -918,10 +910,10 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
             Buchung.Belegdatum = Convert.ToDateTime(line.Transaktionsdatum);
             Buchung.Buchungsdatum = _buchungsDatum;
             Buchung.KontoSoll = settings.SachkontoEbay;
-            Buchung.KontoSollTyp = 3;
+            Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
             Buchung.KontoHaben = settings.SachkontoKlaerung;
-            Buchung.KontoHabenTyp = 3;
-            Buchung.Attribut = 521;
+            Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+            Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
         }
 
 
@@ -931,7 +923,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
         private void bucheNichtZugeordneterUmsatz2(BuchungsTransferObject Buchung, ClearingBaseObject line, string _Buchungstext)
         {
             int Periode = 0;
-            Periode = BasicTools.Date2Periode(Convert.ToDateTime(line.TransactionDate));
+            Periode = BasicTools.Date2Periode(line.TransactionDate);
             Buchung.SitzungsName = settings.SitzungName;
             Buchung.Buchungsmemo = line.OrderNumber + " " + line.Description;
             Buchung.Buchungstext = _Buchungstext;
@@ -939,13 +931,13 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
             Buchung.Betrag = line.Amount;
             Buchung.BetragEW = Buchung.Betrag;
             Buchung.Periode = Periode;
-            Buchung.Belegdatum = Convert.ToDateTime(line.TransactionDate);
+            Buchung.Belegdatum = line.TransactionDate;
             Buchung.Buchungsdatum = _buchungsDatum;
             Buchung.KontoSoll = settings.SachkontoEbay;
-            Buchung.KontoSollTyp = 3;
+            Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
             Buchung.KontoHaben = settings.SachkontoKlaerung;
-            Buchung.KontoHabenTyp = 3;
-            Buchung.Attribut = 521;
+            Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+            Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
         }
 
         /// <summary>
@@ -962,8 +954,7 @@ namespace Desk.Buchungsimport.PlugIn.Ebay
         /// </summary>
         private string Data2String(DataEbay line)
         {
-            string data = "";
-            return data;
+            return "";
         }
 
         #endregion
