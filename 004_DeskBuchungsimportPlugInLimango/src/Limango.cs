@@ -6,7 +6,6 @@ using System.IO;
 using Desk.Buchungsimport.ClearingBasic;
 using Desk.Buchungsimport.ClearingBasic.Models;
 using Desk.Buchungsimport.ClearingBasic.Transformatoren;
-using Buchungsdefinition = Desk.Buchungsimport.ClearingBasic.Models.Buchungsdefinition;
 using Desk.Buchungsimport.IPlugIn;
 using Desk.Buchungsimport.PlugIn.Limango.Properties;
 using Desk.Buchungsimport.Tools;
@@ -50,13 +49,13 @@ namespace Desk.Buchungsimport.PlugIn.Limango
             string sResult = string.Empty;
             string sError = string.Empty;
 
-            List<String> blacklist = new List<string>();
-            blacklist.Add(settings.SachkontoLimango);
-            blacklist.Add(settings.SachkontoKlaerung);
+            List<String> sachkonten = new List<string>();
+            sachkonten.Add(settings.SachkontoLimango);
+            sachkonten.Add(settings.SachkontoKlaerung);
 
             // Both configured ledger accounts must exist; any message in sResult aborts the import
             // with -1 before the file is touched.
-            SachkontenValidator.exists(blacklist, out sResult);
+            SachkontenValidator.exists(sachkonten, out sResult);
 
             if (!string.IsNullOrEmpty(sResult))
             {
@@ -82,9 +81,6 @@ namespace Desk.Buchungsimport.PlugIn.Limango
             CSVManager.CSVManager csv = new CSVManager.CSVManager(Filename, importFileConfig.Delimiter, importFileConfig.DataStartLine);
             List<List<string>> lines = csv.Parse();
 
-            Buchungsdefinition definition = new Buchungsdefinition();
-            List<Buchungsdefinition> definitions = new List<Buchungsdefinition>();
-
             // The booking session must be started before the first save2 call, and its Sitzung
             // value is what the import returns.
             ClearingBuchungsautomat.Init("", Filename, Name, settings.SitzungName);
@@ -96,8 +92,7 @@ namespace Desk.Buchungsimport.PlugIn.Limango
 
                 TransformToBaseObject transform = new TransformToBaseObject();
 
-                ClearingBaseObject line = new ClearingBaseObject();
-                line = transform.Transform(row, importFileConfig, settings.culture);
+                ClearingBaseObject line = transform.Transform(row, importFileConfig, settings.culture);
 
                 
 
@@ -148,12 +143,12 @@ namespace Desk.Buchungsimport.PlugIn.Limango
             int hPeriode = 0;
             string sOrderID = line.TransactionID;
 
-            hPeriode = BasicTools.Date2Periode(Convert.ToDateTime(line.TransactionDate));
+            hPeriode = BasicTools.Date2Periode(line.TransactionDate);
 
             // With "JA" the period comes from the chosen booking date instead of the line date.
             // Unlike the check in ParseImportFile this compare is case-sensitive, so "ja" keeps
             // the line-date period.
-            if (settings.BuchungsdatumAuswahl == "JA") hPeriode = BasicTools.Date2Periode(Convert.ToDateTime(_buchungsDatum));
+            if (settings.BuchungsdatumAuswahl == "JA") hPeriode = BasicTools.Date2Periode(_buchungsDatum);
 
             ClearingBuchung.BelegInfo aBelegInfo = BasicTools.GetBelIDByOrderID(sOrderID, TransactionIDFieldName);
 
@@ -161,10 +156,10 @@ namespace Desk.Buchungsimport.PlugIn.Limango
             Buchung.Buchungsmemo = sOrderID;
             Buchung.Buchungstext = line.Description;
             Buchung.Belegnummer = StringWithMaxLength(sOrderID, 20);
-            Buchung.Betrag = Convert.ToDecimal(line.Amount);
+            Buchung.Betrag = line.Amount;
             // The sign is taken from Amount2 but the value from Amount: with Amount 12.50 and
             // Amount2 -3 the booking amount becomes -12.50.
-            if (line.Amount2 <0) Buchung.Betrag = Convert.ToDecimal(line.Amount) * -1;
+            if (line.Amount2 <0) Buchung.Betrag = line.Amount * -1;
 
                 Buchung.BetragEW = Buchung.Betrag;
             Buchung.Periode = hPeriode;
@@ -177,20 +172,20 @@ namespace Desk.Buchungsimport.PlugIn.Limango
             if (aBelegInfo.BelID == 0)
             {
                 Buchung.KontoSoll = settings.SachkontoLimango;
-                Buchung.KontoSollTyp = 3;
+                Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben = settings.SachkontoKlaerung;
-                Buchung.KontoHabenTyp = 3;
-                Buchung.Attribut = 521;
+                Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+                Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
 
             }
             else
             {
                 Buchung.Adresse = aBelegInfo.AdressHandle;
                 Buchung.KontoSoll = settings.SachkontoLimango;
-                Buchung.KontoSollTyp = 3;
+                Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben = aBelegInfo.Rechnungsempfaenger;
-                Buchung.KontoHabenTyp = 1;
-                Buchung.Attribut = 41;
+                Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Debitor;
+                Buchung.Attribut = (int)BuchungTransferObjektAttribut.OP;
 
 
                 if (aBelegInfo.FibuTan == 0)
@@ -200,16 +195,15 @@ namespace Desk.Buchungsimport.PlugIn.Limango
                 }
 
 
-                Buchung.OPNummer = aBelegInfo.BelegnummerFormatiert; ;
+                Buchung.OPNummer = aBelegInfo.BelegnummerFormatiert;
 
                 // When the transferred document yields no open item number, open item amount and
                 // dates are filled here so that a new open item can be created.
-                string OpNummer = BasicTools.GetOPNummer(Convert.ToInt32(aBelegInfo.FibuTan));
-                if (string.IsNullOrEmpty(OpNummer))
+                if (string.IsNullOrEmpty(BasicTools.GetOPNummer(aBelegInfo.FibuTan)))
                 {
-                    Buchung.OPNummer = aBelegInfo.BelegnummerFormatiert; ;
-                    Buchung.OPBetrag = Convert.ToDecimal(Buchung.Betrag);
-                    Buchung.OPNummer = aBelegInfo.BelegnummerFormatiert; ;
+                    Buchung.OPNummer = aBelegInfo.BelegnummerFormatiert;
+                    Buchung.OPBetrag = Buchung.Betrag;
+                    Buchung.OPNummer = aBelegInfo.BelegnummerFormatiert;
                     Buchung.OPFaelligkeit = DateTime.Now;
                     Buchung.OPDatum = DateTime.Now;
                 }
