@@ -65,9 +65,6 @@ namespace Desk.Buchungsimport.PlugIn.Mollie
             var message = string.Empty;
             var zeileNummer = 0;
             var zeilenFehler = false;
-            var umsatzControlle = false;
-            var captureRefund = false;
-            var liWkz = string.Empty;
 
             List<string> sachkonten = new List<string>();
             sachkonten.Add(settings.SachkontoMollie);
@@ -86,13 +83,10 @@ namespace Desk.Buchungsimport.PlugIn.Mollie
 
             // The config JSON supplies the delimiter and first data line for the CSV parser; a
             // null result here makes the parser call throw.
-            var var = JsonConvert.DeserializeObject<ImportFileConfig>(config);
+            var importConfig = JsonConvert.DeserializeObject<ImportFileConfig>(config);
 
-            var parser = new Desk.CSVManager.CSVManager(Filename, var.Delimiter, var.DataStartLine);
+            var parser = new Desk.CSVManager.CSVManager(Filename, importConfig.Delimiter, importConfig.DataStartLine);
             List<List<String>> parsedData = parser.Parse();
-
-            var buchungsdefinition = new Desk.Buchungsimport.ClearingBasic.Models.Buchungsdefinition();
-            var buchungen = new List<Desk.Buchungsimport.ClearingBasic.Models.Buchungsdefinition>();
 
             ClearingBuchungsautomat.Init("", Filename, this.Name, settings.SitzungName);
 
@@ -103,14 +97,10 @@ namespace Desk.Buchungsimport.PlugIn.Mollie
             foreach (List<string> ZeilenDaten in parsedData)
             {
                 zeileNummer++;
-                var Zeile = new ClearingBaseObject();
-
                 var transformator = new Desk.Buchungsimport.ClearingBasic.Transformatoren.TransformToBaseObject();
-                Zeile =  transformator.Transform(ZeilenDaten, var, settings.culture);
+                var Zeile =  transformator.Transform(ZeilenDaten, importConfig, settings.culture);
 
                 zeilenFehler = false;
-                umsatzControlle = false;
-                captureRefund = false;
 
                 // Rows whose TransactionDate does not parse as a date are skipped without any
                 // booking, so header or summary lines in the data area produce nothing.
@@ -122,7 +112,6 @@ namespace Desk.Buchungsimport.PlugIn.Mollie
                 // invoice; rows without one are booked as a fee.
                 if (!string.IsNullOrEmpty(Zeile.TransactionID))
                 {
-                    captureRefund = true;
                     var buchung = new BuchungsTransferObject();
                     bucheCaptureRefund(buchung, Zeile);
                     ClearingBuchungsautomat.save2(buchung, Zeile);
@@ -154,7 +143,7 @@ namespace Desk.Buchungsimport.PlugIn.Mollie
                     bucheNichtZugeordneterUmsatz2(buchung, Zeile);
                     ClearingBuchungsautomat.save2(buchung, Zeile);
 
-                };
+                }
 
 
             }
@@ -169,7 +158,7 @@ namespace Desk.Buchungsimport.PlugIn.Mollie
             // imported twice, is kept, and this one gets the time of the import in front.
             File.Move(Filename, BasicTools.ArchivDatei(archiv, Filename));
 
-            return new ParseImportFileResult((int)ClearingBuchungsautomat.Sitzung, null, null);
+            return new ParseImportFileResult(ClearingBuchungsautomat.Sitzung, null, null);
         }
 
 
@@ -185,7 +174,7 @@ namespace Desk.Buchungsimport.PlugIn.Mollie
         {
             var periode = 0;
             var orderid = line.TransactionID;
-            periode = BasicTools.Date2Periode(Convert.ToDateTime(line.TransactionDate));
+            periode = BasicTools.Date2Periode(line.TransactionDate);
 
             ClearingBasic.ClearingBuchung.BelegInfo info = BasicTools.GetBelIDByOrderID(orderid, TransactionIDFieldName);
 
@@ -198,7 +187,7 @@ namespace Desk.Buchungsimport.PlugIn.Mollie
             else
                 Buchung.Buchungstext = line.OrderNumber;
             Buchung.Belegnummer = StringWithMaxLength(orderid, 20);
-            Buchung.Betrag = Convert.ToDecimal(line.Amount);
+            Buchung.Betrag = line.Amount;
             Buchung.BetragEW = Buchung.Betrag;
             Buchung.Periode = periode;
             Buchung.Belegdatum = _buchungsDatum;
@@ -215,20 +204,20 @@ namespace Desk.Buchungsimport.PlugIn.Mollie
             if (info.BelID == 0  || info.WKZ != line.CurrencyCode)
             {
                 Buchung.KontoSoll = settings.SachkontoMollie;
-                Buchung.KontoSollTyp = 3;
+                Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben = settings.SachkontoKlaerung;
-                Buchung.KontoHabenTyp = 3;
-                Buchung.Attribut = 521;
+                Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+                Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
 
             }
             else
             {
                 Buchung.Adresse = info.AdressHandle;
                 Buchung.KontoSoll = settings.SachkontoMollie;
-                Buchung.KontoSollTyp = 3;
+                Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben = info.Rechnungsempfaenger;
-                Buchung.KontoHabenTyp = 1;
-                Buchung.Attribut = 41;
+                Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Debitor;
+                Buchung.Attribut = (int)BuchungTransferObjektAttribut.OP;
                 // A FibuTan of 0 means the document was not handed to the ledger; the booking is
                 // still built, but errorCode "100" is set on it.
                 if (info.FibuTan == 0)
@@ -242,7 +231,7 @@ namespace Desk.Buchungsimport.PlugIn.Mollie
                 if (string.IsNullOrEmpty(BasicTools.GetOPNummer(info.FibuTan)))
                 {
                     Buchung.OPNummer = info.BelegnummerFormatiert;
-                    Buchung.OPBetrag = Convert.ToDecimal(Buchung.Betrag);
+                    Buchung.OPBetrag = Buchung.Betrag;
                     Buchung.OPNummer = info.BelegnummerFormatiert;
                     Buchung.OPFaelligkeit = DateTime.Now;
                     Buchung.OPDatum = DateTime.Now;
@@ -259,26 +248,26 @@ namespace Desk.Buchungsimport.PlugIn.Mollie
             var periode = 0;
             var orderid = line.TransactionID;
             if (string.IsNullOrEmpty(orderid)) orderid = "1";
-            periode = BasicTools.Date2Periode(Convert.ToDateTime(line.TransactionDate));
+            periode = BasicTools.Date2Periode(line.TransactionDate);
             String buchungstext = "Gebühr";
 
             Buchung.Buchungsmemo = line.Description + " " + orderid;
             Buchung.Buchungstext = buchungstext;
             Buchung.Belegnummer = StringWithMaxLength(orderid, 20);
             Buchung.Periode = periode;
-            Buchung.Belegdatum = Convert.ToDateTime(line.TransactionDate);
+            Buchung.Belegdatum = line.TransactionDate;
             Buchung.Buchungsdatum = _buchungsDatum;
             Buchung.KontoSoll = settings.SachkontoMollie;
-            Buchung.KontoSollTyp = 3;
+            Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
             Buchung.KontoHaben = settings.SachkontoGebuehr;
-            Buchung.Betrag= Convert.ToDecimal(line.Amount);
-            Buchung.KontoHabenTyp = 3;
-            Buchung.Attribut = 521;
+            Buchung.Betrag= line.Amount;
+            Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+            Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
             // Only the exact text "ja", in any letter case, adds tax; a null setting throws here.
             if (settings.GebuehrMitSteuerBuchen.ToUpper() == "JA")
             {
                 Buchung.Steuerart = "VH";
-                Buchung.Steuerberechnung = (short)0;
+                Buchung.Steuerberechnung = 0;
                 Buchung.Steuercode = settings.Steuercode;
             }
 
@@ -288,22 +277,22 @@ namespace Desk.Buchungsimport.PlugIn.Mollie
         {
             var periode = 0;
             var orderid = line.TransactionID;
-            periode = BasicTools.Date2Periode(Convert.ToDateTime(line.TransactionDate));
+            periode = BasicTools.Date2Periode(line.TransactionDate);
 
             Buchung.SitzungsName = settings.SitzungName;
             Buchung.Buchungsmemo = orderid + " " + line.Description;
             Buchung.Buchungstext = "Nicht zugeordnet";
             Buchung.Belegnummer = StringWithMaxLength(orderid, 20);
-            Buchung.Betrag= Convert.ToDecimal(line.Amount);
+            Buchung.Betrag= line.Amount;
             Buchung.BetragEW = Buchung.Betrag;
             Buchung.Periode = periode;
-            Buchung.Belegdatum = Convert.ToDateTime(line.TransactionDate);
+            Buchung.Belegdatum = line.TransactionDate;
             Buchung.Buchungsdatum = _buchungsDatum;
             Buchung.KontoSoll = settings.SachkontoMollie;
-            Buchung.KontoSollTyp = 3;
+            Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
             Buchung.KontoHaben = settings.SachkontoKlaerung;
-            Buchung.KontoHabenTyp = 3;
-            Buchung.Attribut = 521;
+            Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+            Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
 
         }
 
