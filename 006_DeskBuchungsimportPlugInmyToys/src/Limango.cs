@@ -11,7 +11,6 @@ using Desk.Buchungsimport.ClearingBasic.Models.Converter;
 using Newtonsoft.Json;
 using Desk.Buchungsimport.ClearingBasic.Models;
 using Desk.Buchungsimport.ClearingBasic.Transformatoren;
-using Buchungsdefinition = Desk.Buchungsimport.ClearingBasic.Models.Buchungsdefinition;
 
 
 namespace Desk.Buchungsimport.PlugIn.myToys
@@ -67,36 +66,32 @@ namespace Desk.Buchungsimport.PlugIn.myToys
             bool          BelegSplitting       = false;
             bool          wurdeVerarbeitet     = false;
             bool          wkzDifferenzFlag     = false;
-            string        loginId              = String.Empty;
-            List<string>  saechkontenchecken   = new List<string>();
+            List<string>  sachkonten           = new List<string>();
 
-            saechkontenchecken.Add(settings.SachkontomyToys);
-            saechkontenchecken.Add(settings.SachkontoGebuehr);
-            saechkontenchecken.Add(settings.SachkontoKlaerung);
+            sachkonten.Add(settings.SachkontomyToys);
+            sachkonten.Add(settings.SachkontoGebuehr);
+            sachkonten.Add(settings.SachkontoKlaerung);
 
         // All three configured ledger accounts must exist before anything is read; any message
         // from the validator aborts with result -1.
-        SachkontenValidator.exists(saechkontenchecken, out _Antwort);
+        SachkontenValidator.exists(sachkonten, out _Antwort);
         if (!string.IsNullOrEmpty(_Antwort))
-                return new Desk.Buchungsimport.IPlugIn.ParseImportFileResult((int)-1, null, _Antwort);
+                return new Desk.Buchungsimport.IPlugIn.ParseImportFileResult(-1, null, _Antwort);
 
             // pflichtfelder prüfen
         if (string.IsNullOrEmpty(settings.culture))
-              return new Desk.Buchungsimport.IPlugIn.ParseImportFileResult((int)-1, null, "Bitte Ländereinstellung engeben");
+              return new Desk.Buchungsimport.IPlugIn.ParseImportFileResult(-1, null, "Bitte Ländereinstellung engeben");
 
             // json config laden
-            ImportFileConfig c = JsonConvert.DeserializeObject<ImportFileConfig>(config);
+            ImportFileConfig importConfig = JsonConvert.DeserializeObject<ImportFileConfig>(config);
 
             // csv parsen
-            CSVManager.CSVManager cReader = new CSVManager.CSVManager(Filename, c.Delimiter, c.DataStartLine);
+            CSVManager.CSVManager cReader = new CSVManager.CSVManager(Filename, importConfig.Delimiter, importConfig.DataStartLine);
             List<List<string>> importdata = cReader.Parse();
 
-            Buchungsdefinition buchungsdefinition = new Buchungsdefinition();
-            List<Buchungsdefinition> buchungsdefinitionTemp = new List<Buchungsdefinition>();
-            
             // Init must run before the loop, since save2 and the returned Sitzung depend on the
             // session it sets up.
-            ClearingBuchungsautomat.Init("", Filename, Name, settings.SitzungName); ; // Parameter :  DocNr--> [BelID# )FreeStringEntry1, Filename, Name der Einlesedatei für Protokollierung, Sitzungsname Pflicht
+            ClearingBuchungsautomat.Init("", Filename, Name, settings.SitzungName); // Parameter :  DocNr--> [BelID# )FreeStringEntry1, Filename, Name der Einlesedatei für Protokollierung, Sitzungsname Pflicht
             _buchungsDatum = Buchungsdatum;
 
         foreach (var item in importdata)
@@ -105,8 +100,7 @@ namespace Desk.Buchungsimport.PlugIn.myToys
 
                 //aus dem importierten Datensatz ein ClearingBaseObject erzeugen
                 var to = new TransformToBaseObject();
-                var basecontainer = new ClearingBaseObject();
-                basecontainer = to.Transform(item, c, settings.culture);
+                var basecontainer = to.Transform(item, importConfig, settings.culture);
 
                 // The per-row flags are reset here so values from the previous row never carry
                 // over.
@@ -114,10 +108,10 @@ namespace Desk.Buchungsimport.PlugIn.myToys
                 wurdeVerarbeitet = false;
                 wkzDifferenzFlag = false;
 
-                DateTime caste;
+                DateTime datum;
             // Rows whose transaction date does not parse are skipped silently, as are rows without
             // a transaction ID; neither is counted as an error.
-            if (!DateTime.TryParse(basecontainer.TransactionDate.ToString(),out caste))
+            if (!DateTime.TryParse(basecontainer.TransactionDate.ToString(),out datum))
             {
             }
             else if (!string.IsNullOrEmpty(basecontainer.TransactionID))  // Sicherheitsregel
@@ -162,24 +156,24 @@ namespace Desk.Buchungsimport.PlugIn.myToys
         {
             Int32 BuchungsperiodeItem = 0;
             string orderNr = line.TransactionID;
-            BuchungsperiodeItem = BasicTools.Date2Periode(Convert.ToDateTime(line.TransactionDate));
+            BuchungsperiodeItem = BasicTools.Date2Periode(line.TransactionDate);
 
             ClearingBuchung.BelegInfo belegInfo = BasicTools.GetBelIDByOrderID(orderNr, TransactionIDFieldName);
 
             // The gross amount is the row amount times 1.19 rounded to two places, e.g. 100.00
             // becomes 119.00 and 10.01 becomes 11.91 (11.9119). The value is overwritten on the
             // line object, so the caller sees the gross amount afterwards.
-            line.Amount =  Math.Round(line.Amount * (decimal) 1.19,2);
+            line.Amount =  Math.Round(line.Amount * 1.19m,2);
             Buchung.SitzungsName = settings.SitzungName;
             Buchung.Buchungsmemo = orderNr;
             Buchung.Buchungstext = line.Description;
             // The document number is cut to its first 20 characters; longer order numbers from
             // different rows can end up with the same document number.
             Buchung.Belegnummer = StringWithMaxLength(orderNr, 20);
-            Buchung.Betrag = Convert.ToDecimal(line.Amount);
+            Buchung.Betrag = line.Amount;
             Buchung.BetragEW = Buchung.Betrag;
             Buchung.Periode = BuchungsperiodeItem;
-            Buchung.Belegdatum = Convert.ToDateTime(line.TransactionDate);
+            Buchung.Belegdatum = line.TransactionDate;
             Buchung.Buchungsdatum = _buchungsDatum;
 
             // When the WKZ check fails the invoice match is dropped by zeroing BelID, so the
@@ -197,19 +191,19 @@ namespace Desk.Buchungsimport.PlugIn.myToys
             {
                 // fehler behandlung
                 Buchung.KontoSoll     = settings.SachkontomyToys;
-                Buchung.KontoSollTyp  = (short)3;
+                Buchung.KontoSollTyp  = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben    = settings.SachkontoKlaerung;
-                Buchung.KontoHabenTyp = (short)3;
-                Buchung.Attribut      = 521;
+                Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+                Buchung.Attribut      = (int)BuchungTransferObjektAttribut.klaerung;
             }
             else
             {
                 Buchung.Adresse       = belegInfo.AdressHandle;
                 Buchung.KontoSoll     = settings.SachkontomyToys;
-                Buchung.KontoSollTyp  = (short)3;
+                Buchung.KontoSollTyp  = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben    = belegInfo.Rechnungsempfaenger;
-                Buchung.KontoHabenTyp = (short)1;
-                Buchung.Attribut      = 41;
+                Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Debitor;
+                Buchung.Attribut      = (int)BuchungTransferObjektAttribut.OP;
 
 
                 // A FibuTan of 0 only marks the booking with code 100; it is still posted against
@@ -227,7 +221,7 @@ namespace Desk.Buchungsimport.PlugIn.myToys
                 if (string.IsNullOrEmpty(BasicTools.GetOPNummer(belegInfo.FibuTan)))
                 {
                     Buchung.OPNummer = belegInfo.BelegnummerFormatiert;
-                    Buchung.OPBetrag = Convert.ToDecimal(Buchung.Betrag);
+                    Buchung.OPBetrag = Buchung.Betrag;
                     Buchung.OPNummer = belegInfo.BelegnummerFormatiert;
                     Buchung.OPFaelligkeit = System.DateTime.Now;
                     Buchung.OPDatum = System.DateTime.Now;
