@@ -251,7 +251,7 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
             String sourceLine;
             try
             {
-                Logger.LogInformation("Starte Import Payone Version 9.0.0.3");
+                Logger.LogInformation("Starte Import Payone Version " + plugInVersion);
                 sourceLine = "";
                 List<DataPayOnePayout> _Daten = new List<DataPayOnePayout>();
                 List<DataPayOneProducts> _Products = new List<DataPayOneProducts>();
@@ -365,7 +365,6 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
                         if (!string.IsNullOrEmpty((line._txid)) && (line._event == "paid" || line._event == "refund"))
                         {
                             isValid = true;
-                            ClearingBuchung.BelegInfo BelInfo = BasicTools.GetBelIDByOrderID(line._txid, TransactionIDFieldName);
                             bucheCaptureRefund(Buchung, line);
                             ClearingBuchungsautomat.save(Buchung, sourceLine);
                             if (string.IsNullOrEmpty(Buchung.error))
@@ -387,7 +386,6 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
                             && (line._event == "transfer" || line._event == "canceled"))
                         {
                             isValid = true;
-                            ClearingBuchung.BelegInfo BelInfo = BasicTools.GetBelIDByOrderID(line._txid, TransactionIDFieldName);
                             BuchungsTransferObject Buchung_p = new BuchungsTransferObject();
                             sourceLineError = "";
                             bucheNichtZugeordneterUmsatz(Buchung_p, line, sourceLineError);
@@ -444,7 +442,6 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
             {
                 return false;
             }
-            BuchungsTransferObject Buchung = new BuchungsTransferObject();
             bool bRet = false;
             bool isValid = false;
             string sourceLineError = string.Empty;
@@ -464,7 +461,6 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
                 if (!string.IsNullOrEmpty((line._external_ref)))
                 {
                     isValid = true;
-                    ClearingBuchung.BelegInfo BelInfo = BasicTools.GetBelIDByOrderID(line._external_ref, TransactionIDFieldName);
                     decimal dec;
                     // The fee is attempted only when the price parses with the configured culture.
                     // Otherwise, or when the fee booking sets an error, the row is booked to the
@@ -535,20 +531,20 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
             if (BelInfo.BelID == 0 || BelInfo.WKZ != line._currency)
             {
                 Buchung.KontoSoll = settings.SachkontoPayOne;
-                Buchung.KontoSollTyp = 3;
+                Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben = settings.SachkontoKlaerung;
-                Buchung.KontoHabenTyp = 3;
-                Buchung.Attribut = 521;
+                Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+                Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
 
             }
             else
             {
                 Buchung.Adresse = BelInfo.AdressHandle;
                 Buchung.KontoSoll = settings.SachkontoPayOne;
-                Buchung.KontoSollTyp = 3;
+                Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben = BelInfo.Rechnungsempfaenger;
-                Buchung.KontoHabenTyp = 1;
-                Buchung.Attribut = 41;
+                Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Debitor;
+                Buchung.Attribut = (int)BuchungTransferObjektAttribut.OP;
                 // A FibuTan of 0 sets an error. The caller then books the row again to the
                 // clearing account.
                 if (BelInfo.FibuTan == 0)
@@ -563,7 +559,7 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
                 if (string.IsNullOrEmpty(BasicTools.GetOPNummer(BelInfo.FibuTan)))
                 {
                     Buchung.OPNummer = BelInfo.BelegnummerFormatiert;
-                    Buchung.OPBetrag = Convert.ToDecimal(Buchung.Betrag);
+                    Buchung.OPBetrag = Buchung.Betrag;
                     Buchung.OPNummer = BelInfo.BelegnummerFormatiert;
                     Buchung.OPFaelligkeit = DateTime.Now;
                     Buchung.OPDatum = DateTime.Now;
@@ -591,13 +587,13 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
             Buchung.Belegdatum = Convert.ToDateTime(line._date);
             Buchung.Buchungsdatum = _buchungsDatum;
             Buchung.KontoSoll = settings.SachkontoPayOne;
-            Buchung.KontoSollTyp = 3;
+            Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
             Buchung.KontoHaben = settings.SachkontoGebuehr;
             // The fee is rounded to 2 decimals with Math.Round's default midpoint-to-even rule.
             // For example, 0.125 becomes 0.12 and 0.135 becomes 0.14.
             Buchung.Betrag = Math.Round(Convert.ToDecimal(line.single_price, CultureInfo.GetCultureInfo(settings.culture)), 2);
-            Buchung.KontoHabenTyp = 3;
-            Buchung.Attribut = 521;
+            Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+            Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
             // Steuerschlüssel    
             // wenn mit Steuercode eingestellt ist VH nehmen
             if (settings.GebuehrMitSteuerBuchen.ToUpper() == "JA")
@@ -630,10 +626,10 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
             Buchung.Belegdatum = Convert.ToDateTime(line._date);
             Buchung.Buchungsdatum = _buchungsDatum;
             Buchung.KontoSoll = settings.SachkontoPayOne;
-            Buchung.KontoSollTyp = 3;
+            Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
             Buchung.KontoHaben = settings.SachkontoKlaerung;
-            Buchung.KontoHabenTyp = 3;
-            Buchung.Attribut = 521;
+            Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+            Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
         }
         /// <summary>
         /// Books a product row to the clearing account. The amount is not rounded here, unlike in
@@ -655,10 +651,10 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
             Buchung.Belegdatum = Convert.ToDateTime(line._date);
             Buchung.Buchungsdatum = _buchungsDatum;
             Buchung.KontoSoll = settings.SachkontoPayOne;
-            Buchung.KontoSollTyp = 3;
+            Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
             Buchung.KontoHaben = settings.SachkontoKlaerung;
-            Buchung.KontoHabenTyp = 3;
-            Buchung.Attribut = 521;
+            Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+            Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
         }
 
         /// <summary>
@@ -678,8 +674,7 @@ namespace Desk.Buchungsimport.PlugIn.PayOne
         }
         private string Data2String(DataPayOnePayout line)
         {
-            string strLine = "";
-            return strLine;
+            return "";
         }
     }
 }
