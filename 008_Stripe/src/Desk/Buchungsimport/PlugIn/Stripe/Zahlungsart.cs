@@ -94,14 +94,13 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
             _Buchungsdatum = Buchungsdatum;
 
             List<DataStripe> data_stripe = new List<DataStripe>();
-            string GUID;
+            string data;
 
             try
             {
                 Logger.LogInformation("Starte Import Stripe Version " + plugInVersion, null);
 
                 string Kopfzeile = "";
-                string Kopfzeile_1 = "\"balance_transaction_id\",\"created_utc\",\"created\",\"available_on_utc\",\"available_on\",\"currency\",\"gross\",\"fee\",\"net\",\"reporting_category\",\"source_id\",\"description\",\"customer_facing_amount\",\"customer_facing_currency\",\"automatic_payout_id\",\"automatic_payout_effective_at_utc\",\"automatic_payout_effective_at\",\"customer_id\",\"customer_email\",\"customer_description\",\"charge_id\",\"charge_created_utc\",\"charge_created\",\"invoice_id\",\"subscription_id\",\"card_brand\",\"card_funding\",\"card_country\"";
                 // ReadAllLines loads the whole file just to get the header line. An empty file
                 // throws here and returns -1.
                 string[] sourceFile = File.ReadAllLines(Filename);
@@ -114,8 +113,6 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
 
                 onError = string.Empty;
                 // SACHKONTEN VERIFY
-
-                onError = string.Empty;
 
                 List<string> sKontenPrim = new List<string>();
 
@@ -183,9 +180,6 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
                     return new ParseImportFileResult(-1, null, errorMessage);
                 }
 
-                bool ClearingBuchung = false;
-                bool FehlerPosten = false;
-
                 foreach (DataStripe line in data_stripe)
                 {
                     DateTime test = new DateTime();
@@ -195,7 +189,7 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
                     if (!DateTime.TryParse(line.created, out test))
                         continue;
 
-                    GUID = Data2String(line);
+                    data = Data2String(line);
 
                     switch (line.reporting_category)
                     {
@@ -203,19 +197,15 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
                         case "refund":
                             BuchungsTransferObject bto = new BuchungsTransferObject();
                             bucheCaptureRefund(Buchung: bto, line: line);
-                            ClearingBuchungsautomat.save(bto, GUID);
-                            // Set but never read afterward, and the return value does not depend
-                            // on it.
-                            if (String.IsNullOrEmpty(bto.error))
-                                ClearingBuchung = true;
+                            ClearingBuchungsautomat.save(bto, data);
 
                             break;
 
                         case "fee":
 
-                            BuchungsTransferObject c = new BuchungsTransferObject();
-                            bucheGebuehr(Buchung: c, line: line, gebuehrArt: GebuehrArt.Allgemein);
-                            ClearingBuchungsautomat.save(c, GUID);
+                            BuchungsTransferObject btoGebuehr = new BuchungsTransferObject();
+                            bucheGebuehr(Buchung: btoGebuehr, line: line, gebuehrArt: GebuehrArt.Allgemein);
+                            ClearingBuchungsautomat.save(btoGebuehr, data);
 
                             break;
 
@@ -229,7 +219,7 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
                             {
                                 BuchungsTransferObject Bto = new BuchungsTransferObject();
                                 bucheError(Bto, line);
-                                ClearingBuchungsautomat.save(Bto, GUID);
+                                ClearingBuchungsautomat.save(Bto, data);
                             }
                             break;
 
@@ -242,7 +232,7 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
                         BuchungsTransferObject Bto = new BuchungsTransferObject();
 
                         bucheGebuehr(Buchung: Bto, line: line, gebuehrArt: GebuehrArt.Kunde);
-                        ClearingBuchungsautomat.save(Bto, GUID);
+                        ClearingBuchungsautomat.save(Bto, data);
 
                     }
                 }
@@ -298,7 +288,7 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
 
             if (eBi.BelID == 0 && !String.IsNullOrEmpty(line.shopware_order_transaction_id))
             {
-                orderID = line.shopware_order_transaction_id.ToString();
+                orderID = line.shopware_order_transaction_id;
                 eBi = BasicTools.GetBelIDByOrderID(orderID, TransactionIDFieldName);
 
             }
@@ -322,14 +312,14 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
                 // Truncated to 20 characters to fit the document number field.
                 Buchung.Belegnummer = StringWithMaxLength(line.balance_transaction_id, 20);
                 Buchung.KontoSoll = settings.Sachkonto;
-                Buchung.KontoSollTyp = 3;
+                Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben = settings.Klaerungskonto;
-                Buchung.KontoHabenTyp = 3;
+                Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.Belegnummer = StringWithMaxLength(line.balance_transaction_id, 20);
 
                 Buchung.Betrag = Convert.ToDecimal(line.gross, CultureInfo.GetCultureInfo(settings.culture));
                 Buchung.BetragEW = Buchung.Betrag;
-                Buchung.Attribut = 521;
+                Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
 
             }
 
@@ -344,12 +334,12 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
                     Buchung.Belegnummer = eBi.BelegnummerFormatiert;
                     Buchung.Buchungstext = eBi.A0Matchcode;
                     Buchung.KontoSoll = settings.Sachkonto;
-                    Buchung.KontoSollTyp = 3;
+                    Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                     Buchung.KontoHaben = eBi.Rechnungsempfaenger;
-                    Buchung.KontoHabenTyp = 1;
+                    Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Debitor;
                     Buchung.Betrag = Convert.ToDecimal(line.gross, CultureInfo.GetCultureInfo(settings.culture));
                     Buchung.BetragEW = Buchung.Betrag;
-                    Buchung.Attribut = 41;
+                    Buchung.Attribut = (int)BuchungTransferObjektAttribut.OP;
 
                     Buchung.OPNummer = eBi.BelegnummerFormatiert;
                     Buchung.OPBetrag = Buchung.Betrag;
@@ -358,7 +348,7 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
                     if (String.IsNullOrEmpty(BasicTools.GetOPNummer(eBi.FibuTan)))
                     {
                         Buchung.OPNummer = eBi.BelegnummerFormatiert;
-                        Buchung.OPBetrag = Convert.ToDecimal(BasicTools.GetOPBetrag(eBi.FibuTan));
+                        Buchung.OPBetrag = BasicTools.GetOPBetrag(eBi.FibuTan);
 
                     }
 
@@ -369,9 +359,9 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
                     Buchung.Belegnummer = eBi.BelegnummerFormatiert;
                     Buchung.Buchungstext = eBi.A0Matchcode;
                     Buchung.KontoSoll = settings.Sachkonto;
-                    Buchung.KontoSollTyp = 3;
+                    Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                     Buchung.KontoHaben = eBi.Rechnungsempfaenger;
-                    Buchung.KontoHabenTyp = 1;
+                    Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Debitor;
                     Buchung.Buchungstext = "Rückerstattung";
                     // Refund gross is negative in the export, so the same debit and credit
                     // accounts as a charge give a reverse booking.
@@ -421,10 +411,10 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
 
 
             Buchung.KontoSoll = settings.GebuehrenKonto;
-            Buchung.KontoSollTyp = 3;
+            Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
             Buchung.KontoHaben = settings.Sachkonto;
-            Buchung.KontoHabenTyp = 3;
-            Buchung.Attribut = 521;
+            Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
+            Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
 
 
             if (settings.GebuehrMitSteuerBuchen.ToUpper() == "JA")
@@ -462,13 +452,11 @@ namespace Desk.Buchungsimport.PlugIn.Stripe
         }
 
         /// <summary>
-        /// Always returns "", so every row is saved with the same empty GUID.
+        /// Always returns "", so every row is saved without its raw text.
         /// </summary>
         private string Data2String(DataStripe line)
         {
-            string returnString = "";
-
-            return returnString;
+            return "";
 
         }
         /// <summary>
