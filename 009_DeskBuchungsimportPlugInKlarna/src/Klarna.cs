@@ -8,7 +8,6 @@ using Desk.Buchungsimport.ClearingBasic;
 using Desk.Buchungsimport.ClearingBasic.Models;
 using Desk.Buchungsimport.IPlugIn;
 using Desk.Buchungsimport.ClearingBasic.Transformatoren;
-using Buchungsdefinition = Desk.Buchungsimport.ClearingBasic.Models.Buchungsdefinition;
 using Desk.Buchungsimport.PlugIn.Klarna.Properties;
 using Desk.Buchungsimport.ClearingBasic.Validators;
 using Desk.Buchungsimport.Tools;
@@ -124,9 +123,6 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
             Desk.CSVManager.CSVManager csv = new Desk.CSVManager.CSVManager(Filename, CSVImportConfig.Delimiter, CSVImportConfig.DataStartLine);
             List<List<String>> csvData = csv.Parse();
             
-            Buchungsdefinition l = new Buchungsdefinition();
-            List<Buchungsdefinition> lines = new List<Buchungsdefinition>();
-
             // Must run before the loop so save2 writes into this session; its Sitzung is returned
             // as the result.
             ClearingBuchungsautomat.Init("", Filename, Name, settings.SitzungName);
@@ -137,8 +133,7 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
             {
                 zahlungenImported++;
                 TransformToBaseObject tto = new TransformToBaseObject();
-                ClearingBaseObject cbo = new ClearingBaseObject();
-                cbo = tto.Transform(data, CSVImportConfig, settings.culture);
+                ClearingBaseObject cbo = tto.Transform(data, CSVImportConfig, settings.culture);
                 zahlungImported = false;
                 gebuehrImported = false;
                 nzImported = false;
@@ -217,17 +212,17 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
             // value uses TransactionID.
             if (settings.Referenzfeld == "Rechnungsnummer")
                 refid = line.TransactionID2;
-            p = BasicTools.Date2Periode(Convert.ToDateTime(line.TransactionDate));
+            p = BasicTools.Date2Periode(line.TransactionDate);
             // With the option "JA", the period and document date follow the chosen booking date,
             // and the original row date is kept in the memo instead.
             if (settings.BuchungsdatumAuswahl.ToUpper() == "JA")
             {
-                p = BasicTools.Date2Periode(Convert.ToDateTime(_buchungsDatum));
+                p = BasicTools.Date2Periode(_buchungsDatum);
                 Buchung.Belegdatum = _buchungsDatum;
             }
             else
             {
-                Buchung.Belegdatum = Convert.ToDateTime(line.TransactionDate);
+                Buchung.Belegdatum = line.TransactionDate;
             }
 
             ClearingBasic.ClearingBuchung.BelegInfo bm = BasicTools.GetBelIDByOrderID(refid, TransactionIDFieldName);
@@ -235,12 +230,12 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
             Buchung.SitzungsName = settings.SitzungName;
             Buchung.Buchungsmemo = refid;
             if (settings.BuchungsdatumAuswahl.ToUpper() == "JA")
-                Buchung.Buchungsmemo = Buchung.Buchungsmemo + " " + Convert.ToDateTime(line.TransactionDate).ToShortDateString();
+                Buchung.Buchungsmemo = Buchung.Buchungsmemo + " " + line.TransactionDate.ToShortDateString();
             Buchung.Buchungstext = line.Description;
             // Belegnummer holds at most 20 characters; a 24-character reference keeps only its
             // first 20.
             Buchung.Belegnummer = StringWithMaxLength(refid, 20);
-            Buchung.Betrag = Convert.ToDecimal(line.Amount);
+            Buchung.Betrag = line.Amount;
             Buchung.BetragEW = Buchung.Betrag;
             Buchung.WKZ = line.CurrencyCode;
             // RETURN rows are booked with the sign flipped, so a CSV amount of 25.00 becomes
@@ -265,9 +260,9 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
             if (bm.BelID == 0 || bm.WKZ != line.CurrencyCode)
             {
                 Buchung.KontoSoll = settings.SachkontoKlarna;
-                Buchung.KontoSollTyp = (short)3;
+                Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben = settings.SachkontoKlaerung;
-                Buchung.KontoHabenTyp = (short)3;
+                Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
 
             }
@@ -275,9 +270,9 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
             {
                 Buchung.Adresse = bm.AdressHandle;
                 Buchung.KontoSoll = settings.SachkontoKlarna;
-                Buchung.KontoSollTyp = (short)3;
+                Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben = bm.Rechnungsempfaenger;
-                Buchung.KontoHabenTyp = (short)1;
+                Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Debitor;
                 Buchung.Attribut = (int)BuchungTransferObjektAttribut.OP;
                 
                 // Code "100" marks the booking but does not stop it; only "400" is checked by the
@@ -294,7 +289,7 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
                 if (String.IsNullOrEmpty(BasicTools.GetOPNummer(bm.FibuTan)))
                 {
                     Buchung.OPNummer = bm.BelegnummerFormatiert;
-                    Buchung.OPBetrag = Convert.ToDecimal(Buchung.Betrag);
+                    Buchung.OPBetrag = Buchung.Betrag;
                     Buchung.OPNummer = bm.BelegnummerFormatiert;
                     Buchung.OPFaelligkeit = DateTime.Now;
                     Buchung.OPDatum = DateTime.Now;
@@ -308,20 +303,20 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
             string refid = line.TransactionID;
             if (settings.Referenzfeld == "Rechnungsnummer")
                 refid = line.TransactionID2;
-            p = BasicTools.Date2Periode(Convert.ToDateTime(line.TransactionDate));
+            p = BasicTools.Date2Periode(line.TransactionDate);
             if (settings.BuchungsdatumAuswahl.ToUpper() == "JA")
             {
-                p = BasicTools.Date2Periode(Convert.ToDateTime(_buchungsDatum));
+                p = BasicTools.Date2Periode(_buchungsDatum);
                 Buchung.Belegdatum = _buchungsDatum;
             }
             else
             {
-                Buchung.Belegdatum = Convert.ToDateTime(line.TransactionDate);
+                Buchung.Belegdatum = line.TransactionDate;
             }
             string Buchungstext = "Klarna Gebühr";
             Buchung.Buchungsmemo = line.Description + " " + refid;
             if (settings.BuchungsdatumAuswahl.ToUpper() == "JA")
-                Buchung.Buchungsmemo = Buchung.Buchungsmemo + " " + Convert.ToDateTime(line.TransactionDate).ToShortDateString();
+                Buchung.Buchungsmemo = Buchung.Buchungsmemo + " " + line.TransactionDate.ToShortDateString();
             Buchung.Buchungstext = Buchungstext;
             Buchung.Belegnummer = StringWithMaxLength(refid, 20);
             Buchung.WKZ = line.CurrencyCode;
@@ -329,16 +324,16 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
             Buchung.Periode = p;
             Buchung.Buchungsdatum = _buchungsDatum;
             Buchung.KontoSoll = settings.SachkontoKlarna;
-            Buchung.KontoSollTyp = (short)3;
+            Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
             Buchung.KontoHaben = settings.SachkontoGebuehr;
-            Buchung.Betrag = Convert.ToDecimal(line.Amount);
+            Buchung.Betrag = line.Amount;
             // Null counts as "no"; only "JA" in any letter case reverses the fee sign, so -1.50
             // becomes 1.50.
             if ((settings.Vorzeichentausch ?? string.Empty).ToUpper() == "JA")
                 Buchung.Betrag = Buchung.Betrag * (-1);
             Buchung.BetragEW = Buchung.Betrag;
             Buchung.SitzungsName = settings.SitzungName;
-            Buchung.KontoHabenTyp = (short)3;
+            Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
             Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
             // Fees carry tax only when this setting is "JA"; SteuerValidator was run on the same
             // pair before import.
@@ -359,9 +354,9 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
             string refid = line.TransactionID;
             if (settings.Referenzfeld == "Rechnungsnummer")
                 refid = line.TransactionID2;
-            p = BasicTools.Date2Periode(Convert.ToDateTime(line.TransactionDate));
+            p = BasicTools.Date2Periode(line.TransactionDate);
             if (settings.BuchungsdatumAuswahl.ToUpper() == "JA")
-                p = BasicTools.Date2Periode(Convert.ToDateTime(_buchungsDatum));
+                p = BasicTools.Date2Periode(_buchungsDatum);
             
             string kontoHaben = settings.SachkontoKlaerung;
             Buchung.SitzungsName = settings.SitzungName;
@@ -372,20 +367,20 @@ namespace Desk.Buchungsimport.PlugIn.Klarna
          
             if (mode == 1)//umsatz
             {
-                Buchung.Betrag = Convert.ToDecimal(line.Amount);
+                Buchung.Betrag = line.Amount;
             }
             else
-                Buchung.Betrag = Convert.ToDecimal(line.Amount);
+                Buchung.Betrag = line.Amount;
             Buchung.BetragEW = Buchung.Betrag;
             Buchung.Periode = p;
             // Unlike the other two booking methods, Belegdatum here always stays the row date,
             // whatever the booking date option says.
-            Buchung.Belegdatum = Convert.ToDateTime(line.TransactionDate);
+            Buchung.Belegdatum = line.TransactionDate;
             Buchung.Buchungsdatum = _buchungsDatum;
             Buchung.KontoSoll = settings.SachkontoKlarna;
-            Buchung.KontoSollTyp = (short)3;
+            Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
             Buchung.KontoHaben = kontoHaben;
-            Buchung.KontoHabenTyp = (short)3;
+            Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
             Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
         
         }
