@@ -119,9 +119,6 @@ namespace Desk.Buchungsimport.PlugIn.Saferpay
             var parsedFileLines = csv.Parse();
 
 
-            ClearingBasic.Models.Buchungsdefinition bdef  = new ClearingBasic.Models.Buchungsdefinition();
-            List<ClearingBasic.Models.Buchungsdefinition> bdefListe = new List<ClearingBasic.Models.Buchungsdefinition>();
-
             // The booking automat must be initialised with file, plugin and session name before
             // any save2 call.
             ClearingBasic.ClearingBuchungsautomat.Init("", Filename, Name, settings.SitzungName);
@@ -133,10 +130,7 @@ namespace Desk.Buchungsimport.PlugIn.Saferpay
                 counter++;
                 TransformToBaseObject TBO = new TransformToBaseObject();
 
-                ClearingBaseObject line = new ClearingBaseObject();
-
-
-                line = TBO.Transform(fileLine, importFileConfig, settings.culture);
+                ClearingBaseObject line = TBO.Transform(fileLine, importFileConfig, settings.culture);
                 saveResult = false;
                 saveResultGebuehr = false;
                 isAnUmsatzRow = false;
@@ -206,7 +200,7 @@ namespace Desk.Buchungsimport.PlugIn.Saferpay
                 referenz = line.TransactionID2;
             else referenz = line.TransactionID;
 
-            periode = BasicTools.Date2Periode(Convert.ToDateTime(line.TransactionDate));
+            periode = BasicTools.Date2Periode(line.TransactionDate);
 
             // The invoice lookup uses the chosen reference, so the setting decides which invoices
             // can match.
@@ -218,10 +212,10 @@ namespace Desk.Buchungsimport.PlugIn.Saferpay
             // The document number is cut to 20 characters. For example, a 26-character reference
             // keeps its first 20.
             Buchung.Belegnummer = StringWithMaxLength(referenz, 20);
-            Buchung.Betrag = Convert.ToDecimal(line.Amount);
+            Buchung.Betrag = line.Amount;
             Buchung.BetragEW = Buchung.Betrag;
             Buchung.Periode = periode;
-            Buchung.Belegdatum = Convert.ToDateTime(line.TransactionDate);
+            Buchung.Belegdatum = line.TransactionDate;
             Buchung.Buchungsdatum = _buchungsDatum;
             Buchung.WKZ = line.CurrencyCode;
 
@@ -241,7 +235,7 @@ namespace Desk.Buchungsimport.PlugIn.Saferpay
                 Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben = this.settings.SachkontoKlaerung;
                 Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
-                Buchung.Attribut = 521;
+                Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
             }
             else
             {
@@ -250,7 +244,7 @@ namespace Desk.Buchungsimport.PlugIn.Saferpay
                 Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben = beleg.Rechnungsempfaenger;
                 Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Debitor;
-                Buchung.Attribut = 41;
+                Buchung.Attribut = (int)BuchungTransferObjektAttribut.OP;
                 // A document not yet in bookkeeping is flagged with code 100 but still prepared
                 // for booking.
                 if (beleg.FibuTan == 0)
@@ -264,7 +258,7 @@ namespace Desk.Buchungsimport.PlugIn.Saferpay
                 if (string.IsNullOrEmpty(BasicTools.GetOPNummer(beleg.FibuTan)))
                 {
                     Buchung.OPNummer = beleg.BelegnummerFormatiert;
-                    Buchung.OPBetrag = Convert.ToDecimal(Buchung.Betrag);
+                    Buchung.OPBetrag = Buchung.Betrag;
                     Buchung.OPNummer = beleg.BelegnummerFormatiert;
                     Buchung.OPFaelligkeit = DateTime.Now;
                     Buchung.OPDatum = DateTime.Now;
@@ -281,14 +275,14 @@ namespace Desk.Buchungsimport.PlugIn.Saferpay
                 referenz = line.TransactionID2;
             else referenz = line.TransactionID;
 
-            periode = BasicTools.Date2Periode(Convert.ToDateTime(line.TransactionDate));
+            periode = BasicTools.Date2Periode(line.TransactionDate);
             // Fee postings use a fixed text instead of the row description.
             string Buchungstext = "Saferpay Gebühr";
             Buchung.Buchungsmemo = referenz;
             Buchung.Buchungstext = Buchungstext;
             Buchung.Belegnummer = StringWithMaxLength(referenz,20);
             Buchung.Periode = periode;
-            Buchung.Belegdatum = Convert.ToDateTime(line.TransactionDate);
+            Buchung.Belegdatum = line.TransactionDate;
             Buchung.Buchungsdatum = _buchungsDatum;
 
             Buchung.KontoSoll = this.settings.SachkontoKlarna;
@@ -297,10 +291,10 @@ namespace Desk.Buchungsimport.PlugIn.Saferpay
             
             // The fee amount comes from Amount1, not Amount. BetragEW and SitzungsName are not set
             // here.
-            Buchung.Betrag = Convert.ToDecimal(line.Amount1);
+            Buchung.Betrag = line.Amount1;
             Buchung.WKZ = line.CurrencyCode;
             Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
-            Buchung.Attribut = 521;
+            Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
 
             // The comparison ignores case, so "ja" and "Ja" also enable tax. A null setting throws
             // here.
@@ -325,7 +319,7 @@ namespace Desk.Buchungsimport.PlugIn.Saferpay
                 referenz = line.TransactionID2;
             else referenz = line.TransactionID;
 
-            periode = BasicTools.Date2Periode(Convert.ToDateTime(line.TransactionDate));
+            periode = BasicTools.Date2Periode(line.TransactionDate);
             
             Buchung.SitzungsName = settings.SitzungName;
             Buchung.Buchungsmemo = referenz + " " + line.Description;
@@ -334,18 +328,18 @@ namespace Desk.Buchungsimport.PlugIn.Saferpay
             Buchung.WKZ = line.CurrencyCode;
             if (mode == 1)
             {
-                Buchung.Betrag = Convert.ToDecimal(line.Amount);
+                Buchung.Betrag = line.Amount;
             }
-            else Buchung.Betrag = Convert.ToDecimal(line.Amount);
+            else Buchung.Betrag = line.Amount;
             Buchung.BetragEW = Buchung.Betrag;
             Buchung.Periode = periode;
-            Buchung.Belegdatum = Convert.ToDateTime(line.TransactionDate);
+            Buchung.Belegdatum = line.TransactionDate;
             Buchung.Buchungsdatum = _buchungsDatum;
             Buchung.KontoSoll = this.settings.SachkontoKlarna;
             Buchung.KontoSollTyp = (short)BuchungsKontotyp.Sachkonto;
             Buchung.KontoHaben = this.settings.SachkontoKlaerung;
             Buchung.KontoHabenTyp = (short)BuchungsKontotyp.Sachkonto;
-            Buchung.Attribut = 521;
+            Buchung.Attribut = (int)BuchungTransferObjektAttribut.klaerung;
         }
 
         public string StringWithMaxLength(string value, int maxLength)
