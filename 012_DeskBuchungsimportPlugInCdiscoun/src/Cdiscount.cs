@@ -62,7 +62,7 @@ namespace Desk.Buchungsimport.PlugIn.Cdiscount
             // d0.2.0.8 - TRY / CATCH - make error visible to RPA
             try
             {
-                string secondCatchTitle;
+                string data;
                 string type = "Excel File";
 
                 // Definition der Parameter
@@ -131,49 +131,49 @@ namespace Desk.Buchungsimport.PlugIn.Cdiscount
                             continue;
                         }
 
-                        secondCatchTitle = "";
+                        data = "";
 
                             //hier werden die einzelnen zeilen geparst-> betraege auslesen und buchungen vorbereiten
                             if (nextLine.Betrag != 0)
                             {
                                 Desk.Buchungsimport.ClearingBasic.BuchungsTransferObject BuchungCR_DebitRetour = new BuchungsTransferObject();
                                 bucheCaptureRetour(BuchungCR_DebitRetour, nextLine, false);
-                               ClearingBuchungsautomat.save(BuchungCR_DebitRetour, secondCatchTitle);
+                               ClearingBuchungsautomat.save(BuchungCR_DebitRetour, data);
                             }
 
                             if (nextLine.Gebuehr1 != 0)
                             {
                         Desk.Buchungsimport.ClearingBasic.BuchungsTransferObject buchungGebuehr = new BuchungsTransferObject();
                         bucheGebuehr(buchungGebuehr, nextLine, 1);
-                        ClearingBuchungsautomat.save(buchungGebuehr, secondCatchTitle);
+                        ClearingBuchungsautomat.save(buchungGebuehr, data);
                     }
 
                     if (nextLine.Gebuehr2 != 0)
                             {
                         Desk.Buchungsimport.ClearingBasic.BuchungsTransferObject buchungGebuehr = new BuchungsTransferObject();
                         bucheGebuehr(buchungGebuehr, nextLine, 2);
-                        ClearingBuchungsautomat.save(buchungGebuehr, secondCatchTitle);
+                        ClearingBuchungsautomat.save(buchungGebuehr, data);
                     }
 
                     if (nextLine.Gebuehr3 != 0)
                             {
                         Desk.Buchungsimport.ClearingBasic.BuchungsTransferObject buchungGebuehr = new BuchungsTransferObject();
                         bucheGebuehr(buchungGebuehr, nextLine, 3);
-                        ClearingBuchungsautomat.save(buchungGebuehr, secondCatchTitle);
+                        ClearingBuchungsautomat.save(buchungGebuehr, data);
                     }
 
                     if (nextLine.Retour != 0)
                     {
                         Desk.Buchungsimport.ClearingBasic.BuchungsTransferObject BuchungC_DebitRetour = new BuchungsTransferObject();
                         bucheCaptureRetour(BuchungC_DebitRetour, nextLine, true);
-                        ClearingBuchungsautomat.save(BuchungC_DebitRetour, secondCatchTitle);
+                        ClearingBuchungsautomat.save(BuchungC_DebitRetour, data);
                     }
 
                    if (nextLine.Gebuehr5 != 0)
                             {
                         Desk.Buchungsimport.ClearingBasic.BuchungsTransferObject buchungGebuehr = new BuchungsTransferObject();
                         bucheGebuehr(buchungGebuehr, nextLine, 5);
-                        ClearingBuchungsautomat.save(buchungGebuehr, secondCatchTitle);
+                        ClearingBuchungsautomat.save(buchungGebuehr, data);
                     }
                 }
                 }
@@ -218,7 +218,7 @@ namespace Desk.Buchungsimport.PlugIn.Cdiscount
             Buchung.Buchungsmemo     = line.TransaktionID;
             Buchung.Buchungstext     = "Zahlungseingang";
             Buchung.Belegnummer      = line.TransaktionID;
-            if (IstRetour) Buchung.Betrag       = Convert.ToDecimal(line.Retour, CultureInfo.GetCultureInfo(settings.culture)); else Buchung.Betrag = Convert.ToDecimal(line.Betrag, CultureInfo.GetCultureInfo(settings.culture));
+            if (IstRetour) Buchung.Betrag       = line.Retour; else Buchung.Betrag = line.Betrag;
             Buchung.BetragEW = Buchung.Betrag;
             Buchung.Periode          = monat;
             Buchung.Belegdatum       = Convert.ToDateTime(line.TransaktionsDatum);
@@ -239,19 +239,19 @@ namespace Desk.Buchungsimport.PlugIn.Cdiscount
             if (belegID.BelID == 0)
             {
                 Buchung.KontoSoll        = settings.SachkontoCdiscount;
-                Buchung.KontoSollTyp     = 3;
+                Buchung.KontoSollTyp     = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben       = settings.SachkontoKlaerung;
-                Buchung.KontoHabenTyp    = 3;
-                Buchung.Attribut         = 521;
+                Buchung.KontoHabenTyp    = (short)BuchungsKontotyp.Sachkonto;
+                Buchung.Attribut         = (int)BuchungTransferObjektAttribut.klaerung;
             }
             else
             {
                 Buchung.Adresse          = belegID.AdressHandle;
                 Buchung.KontoSoll        = settings.SachkontoCdiscount;
-                Buchung.KontoSollTyp     = 3;
+                Buchung.KontoSollTyp     = (short)BuchungsKontotyp.Sachkonto;
                 Buchung.KontoHaben       = belegID.Rechnungsempfaenger;
-                Buchung.KontoHabenTyp    = 1;
-                Buchung.Attribut         = 41;
+                Buchung.KontoHabenTyp    = (short)BuchungsKontotyp.Debitor;
+                Buchung.Attribut         = (int)BuchungTransferObjektAttribut.OP;
 
                     Buchung.OPNummer         = belegID.BelegnummerFormatiert;
                     // OP amount and OP dates are only set when GetOPNummer returns nothing for the
@@ -259,7 +259,7 @@ namespace Desk.Buchungsimport.PlugIn.Cdiscount
                     if (string.IsNullOrEmpty(BasicTools.GetOPNummer(belegID.FibuTan)))
                     {
                         Buchung.OPNummer = belegID.BelegnummerFormatiert;
-                        Buchung.OPBetrag = Convert.ToDecimal(Buchung.Betrag, CultureInfo.GetCultureInfo(settings.culture));
+                        Buchung.OPBetrag = Buchung.Betrag;
                         Buchung.OPNummer = belegID.BelegnummerFormatiert;
                         Buchung.OPFaelligkeit = DateTime.Now;
                         Buchung.OPDatum = DateTime.Now;
@@ -288,17 +288,17 @@ namespace Desk.Buchungsimport.PlugIn.Cdiscount
             Buchung.Belegdatum       = Convert.ToDateTime(line.TransaktionsDatum);
             Buchung.Buchungsdatum    = _Buchungsdatum;
             Buchung.KontoSoll        = settings.SachkontoCdiscount;
-            Buchung.KontoSollTyp     = 3;
+            Buchung.KontoSollTyp     = (short)BuchungsKontotyp.Sachkonto;
             Buchung.KontoHaben       = settings.SachkontoGebuehr;
-            Buchung.KontoHabenTyp    = 3;
+            Buchung.KontoHabenTyp    = (short)BuchungsKontotyp.Sachkonto;
 
-            if (Art == 1) Buchung.Betrag = Convert.ToDecimal(line.Gebuehr1, CultureInfo.GetCultureInfo(settings.culture));
-            if (Art == 2) Buchung.Betrag = Convert.ToDecimal(line.Gebuehr2, CultureInfo.GetCultureInfo(settings.culture));
-            if (Art == 3) Buchung.Betrag = Convert.ToDecimal(line.Gebuehr3, CultureInfo.GetCultureInfo(settings.culture));
-            if (Art == 5) Buchung.Betrag = Convert.ToDecimal(line.Gebuehr5, CultureInfo.GetCultureInfo(settings.culture));
-            if (Art == 0) Buchung.Betrag = Convert.ToDecimal(line.Gebuehr1, CultureInfo.GetCultureInfo(settings.culture)) + Convert.ToDecimal(line.Gebuehr2, CultureInfo.GetCultureInfo(settings.culture)) + Convert.ToDecimal(line.Gebuehr3, CultureInfo.GetCultureInfo(settings.culture));
+            if (Art == 1) Buchung.Betrag = line.Gebuehr1;
+            if (Art == 2) Buchung.Betrag = line.Gebuehr2;
+            if (Art == 3) Buchung.Betrag = line.Gebuehr3;
+            if (Art == 5) Buchung.Betrag = line.Gebuehr5;
+            if (Art == 0) Buchung.Betrag = line.Gebuehr1 + line.Gebuehr2 + line.Gebuehr3;
             Buchung.BetragEW = Buchung.Betrag;
-            Buchung.Attribut         = 521;
+            Buchung.Attribut         = (int)BuchungTransferObjektAttribut.klaerung;
             // Only the text "JA" in any letter case turns on tax booking with code VH and the
             // configured tax code. This throws if the setting is null.
             if (settings.GebuehrMitSteuerBuchen.ToUpper() == "JA")
