@@ -14,7 +14,7 @@ using Desk.Licenses.Controls;
 using Desk.Licenses.Model;
 using Desk.Licenses.Model.Checked;
 using Desk.Licenses.Provider;
-using rqx1SuxGdr8eSQDg28L;
+using Desk.Licenses._localization;
 using Xunit;
 
 namespace Desk.Tests

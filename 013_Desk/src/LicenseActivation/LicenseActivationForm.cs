@@ -144,9 +144,9 @@ namespace LicenseActivation
         {
             // The lookup key is the form name and the button name joined. The current text is
             // returned when no translation exists.
-            activateButton.Text = rqx1SuxGdr8eSQDg28L.Messages.LookupText(Name + PropertyNames.StringTable.Get(1347150977 ^ 1347151349) + activateButton.Name, activateButton.Text);
+            activateButton.Text = Desk.Licenses._localization.Messages.LookupText(Name + PropertyNames.StringTable.Get(1347150977 ^ 1347151349) + activateButton.Name, activateButton.Text);
 
-            Text = rqx1SuxGdr8eSQDg28L.Messages.LookupText(Name, Text);
+            Text = Desk.Licenses._localization.Messages.LookupText(Name, Text);
         }
 
         private readonly string product;
@@ -201,24 +201,24 @@ namespace LicenseActivation
                         // branches otherwise build the same text.
                         if (!Check.ExpiriDate.HasValue)
                         {
-                            _ = DevExpress.XtraEditors.XtraMessageBox.Show(rqx1SuxGdr8eSQDg28L.Messages.LicenseActivationSuccessful + System.Environment.NewLine
-                                + rqx1SuxGdr8eSQDg28L.Messages.Customer + Check.Customer + PropertyNames.StringTable.Get(unchecked(518537352 + -1534856865) ^ -1016319449) + Check.Matchcode + System.Environment.NewLine
-                                + rqx1SuxGdr8eSQDg28L.Messages.Product + product + System.Environment.NewLine
-                                + rqx1SuxGdr8eSQDg28L.Messages.Type + (App.Licensing.LicenseParser.ParseLicenseType(Check.Type) == Desk.Licenses.LicenseType.Develop ?
+                            _ = DevExpress.XtraEditors.XtraMessageBox.Show(Desk.Licenses._localization.Messages.LicenseActivationSuccessful + System.Environment.NewLine
+                                + Desk.Licenses._localization.Messages.Customer + Check.Customer + PropertyNames.StringTable.Get(unchecked(518537352 + -1534856865) ^ -1016319449) + Check.Matchcode + System.Environment.NewLine
+                                + Desk.Licenses._localization.Messages.Product + product + System.Environment.NewLine
+                                + Desk.Licenses._localization.Messages.Type + (App.Licensing.LicenseParser.ParseLicenseType(Check.Type) == Desk.Licenses.LicenseType.Develop ?
                                 PropertyNames.StringTable.Get(243767571 ^ 243768009) : PropertyNames.StringTable.Get(-93160665 << 6 ^ -1667315190)),
-                                rqx1SuxGdr8eSQDg28L.Messages.Licensing,
+                                Desk.Licenses._localization.Messages.Licensing,
                                 System.Windows.Forms.MessageBoxButtons.OK,
                                 System.Windows.Forms.MessageBoxIcon.Information);
                         }
                         else
                         {
-                            _ = DevExpress.XtraEditors.XtraMessageBox.Show(rqx1SuxGdr8eSQDg28L.Messages.LicenseActivationSuccessful + System.Environment.NewLine
-                                + rqx1SuxGdr8eSQDg28L.Messages.Customer + Check.Customer + PropertyNames.StringTable.Get(unchecked(-(-1822258288)) ^ 1822259120) + Check.Matchcode + System.Environment.NewLine
-                                + rqx1SuxGdr8eSQDg28L.Messages.Product + product + System.Environment.NewLine
-                                + rqx1SuxGdr8eSQDg28L.Messages.Type + (App.Licensing.LicenseParser.ParseLicenseType(Check.Type) == Desk.Licenses.LicenseType.Develop ?
+                            _ = DevExpress.XtraEditors.XtraMessageBox.Show(Desk.Licenses._localization.Messages.LicenseActivationSuccessful + System.Environment.NewLine
+                                + Desk.Licenses._localization.Messages.Customer + Check.Customer + PropertyNames.StringTable.Get(unchecked(-(-1822258288)) ^ 1822259120) + Check.Matchcode + System.Environment.NewLine
+                                + Desk.Licenses._localization.Messages.Product + product + System.Environment.NewLine
+                                + Desk.Licenses._localization.Messages.Type + (App.Licensing.LicenseParser.ParseLicenseType(Check.Type) == Desk.Licenses.LicenseType.Develop ?
                                     PropertyNames.StringTable.Get(1632479192 << 4 ^ 349863514) : PropertyNames.StringTable.Get(unchecked(-1960307102 + -458936189) ^ 1875723567)) + System.Environment.NewLine
-                                + rqx1SuxGdr8eSQDg28L.Messages.LicenseIsValidUntil + Check.ExpiriDate.Value.ToShortDateString(),
-                                rqx1SuxGdr8eSQDg28L.Messages.Licensing,
+                                + Desk.Licenses._localization.Messages.LicenseIsValidUntil + Check.ExpiriDate.Value.ToShortDateString(),
+                                Desk.Licenses._localization.Messages.Licensing,
                                 System.Windows.Forms.MessageBoxButtons.OK,
                                 System.Windows.Forms.MessageBoxIcon.Information);
                         }
@@ -229,8 +229,8 @@ namespace LicenseActivation
                     }
                     else
                     {
-                        _ = DevExpress.XtraEditors.XtraMessageBox.Show(rqx1SuxGdr8eSQDg28L.Messages.LicenseActivationNotSuccessful,
-                            rqx1SuxGdr8eSQDg28L.Messages.Licensing,
+                        _ = DevExpress.XtraEditors.XtraMessageBox.Show(Desk.Licenses._localization.Messages.LicenseActivationNotSuccessful,
+                            Desk.Licenses._localization.Messages.Licensing,
                             System.Windows.Forms.MessageBoxButtons.OK,
                             System.Windows.Forms.MessageBoxIcon.Error);
                     }
@@ -239,8 +239,8 @@ namespace LicenseActivation
                 {
                     // Reached when the service call threw before Check was assigned.
                     LogDebug(PropertyNames.StringTable.Get(240552436 ^ 240552454));
-                    _ = DevExpress.XtraEditors.XtraMessageBox.Show(rqx1SuxGdr8eSQDg28L.Messages.LicenseActivationNotSuccessful,
-                        rqx1SuxGdr8eSQDg28L.Messages.Licensing,
+                    _ = DevExpress.XtraEditors.XtraMessageBox.Show(Desk.Licenses._localization.Messages.LicenseActivationNotSuccessful,
+                        Desk.Licenses._localization.Messages.Licensing,
                         System.Windows.Forms.MessageBoxButtons.OK,
                         System.Windows.Forms.MessageBoxIcon.Error);
                 }

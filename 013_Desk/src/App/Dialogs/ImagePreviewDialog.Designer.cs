@@ -34,9 +34,9 @@ namespace App.Dialogs
         private void InitCaption()
         {
             // Buttons
-            btnOk.Text = rqx1SuxGdr8eSQDg28L.Messages.LookupText(this.Name + ".btnOk." + btnOk.Name, btnOk.Text);
+            btnOk.Text = Desk.Licenses._localization.Messages.LookupText(this.Name + ".btnOk." + btnOk.Name, btnOk.Text);
             // other
-            this.Text = rqx1SuxGdr8eSQDg28L.Messages.LookupText(this.Name, this.Text);
+            this.Text = Desk.Licenses._localization.Messages.LookupText(this.Name, this.Text);
         }
 
         private void InitFromResource(string base64Photo)

@@ -11,7 +11,7 @@ using Desk.Licenses.Contracts;
 using Desk.Licenses.Model;
 using Desk.Licenses.Model.Checked;
 using MachineIdSource;
-using rqx1SuxGdr8eSQDg28L;
+using Desk.Licenses._localization;
 using NullLogging;
 using PropertyNames;
 using PreCheckLicenseCheckedResponsePreCheckLicenseCheckedResult = Desk.Licenses.Model.Checked.PreCheckLicenseCheckedResponsePreCheckLicenseCheckedResult;

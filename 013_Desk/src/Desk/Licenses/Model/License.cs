@@ -93,19 +93,19 @@ namespace Desk.Licenses.Model
             {
                 if (this.ErrorCode == 100)
                 {
-                    this.ErrorMessage = rqx1SuxGdr8eSQDg28L.Messages.Unknown;
+                    this.ErrorMessage = Desk.Licenses._localization.Messages.Unknown;
                     return;
                 }
 
                 if (this.ErrorCode == 104)
                 {
-                    this.ErrorMessage = rqx1SuxGdr8eSQDg28L.Messages.DemoLizenzSchlüsselIstAbgelaufen;
+                    this.ErrorMessage = Desk.Licenses._localization.Messages.DemoLizenzSchlüsselIstAbgelaufen;
                     return;
                 }
 
                 if (this.ErrorCode > 100)
                 {
-                    this.ErrorMessage = string.Format(rqx1SuxGdr8eSQDg28L.Messages.X0SerialNumberIsInvalid, ErrorCode);
+                    this.ErrorMessage = string.Format(Desk.Licenses._localization.Messages.X0SerialNumberIsInvalid, ErrorCode);
                     return;
                 }
             }

@@ -11,7 +11,7 @@ using Desk.Licenses.Model.Checked;
 using Desk.Licenses.Contracts;
 using Desk.Licenses.Client2;
 using App.Licensing;
-using rqx1SuxGdr8eSQDg28L;
+using Desk.Licenses._localization;
 using System.Collections;
 using System.Drawing;
 

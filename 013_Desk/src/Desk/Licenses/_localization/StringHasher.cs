@@ -1,4 +1,4 @@
-namespace Htgmpuc0F5NEaXyArwn
+namespace Desk.Licenses._localization
 {
     /// <summary>
     /// The hash that the C# compiler uses for a switch on strings (32-bit FNV-1a), so that the

@@ -4,10 +4,9 @@ using System.Windows.Forms;
 using DevExpress.XtraEditors;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraLayout;
-using Htgmpuc0F5NEaXyArwn;
 using StringTable = PropertyNames.StringTable;
 
-namespace rqx1SuxGdr8eSQDg28L
+namespace Desk.Licenses._localization
 {
     /// <summary>
     /// Central translation point: there are two hard-wired string tables, and the language is

@@ -1,4 +1,4 @@
-namespace rqx1SuxGdr8eSQDg28L
+namespace Desk.Licenses._localization
 {
     /// <summary>
     /// The language whose table Messages reads first.
