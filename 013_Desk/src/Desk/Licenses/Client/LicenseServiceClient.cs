@@ -115,7 +115,7 @@ namespace Desk.Licenses.Client
             return new System.Collections.Generic.List<string>();
         }
 
-        internal Desk.Licenses.Model.Checked.PreCheckLicenseCheckedResponsePreCheckLicenseCheckedResult PreCheckLicense(Desk.Licenses.Requests3.StatusReport report) {
+        internal Desk.Licenses.Model.Checked.PreCheckLicenseCheckedResponsePreCheckLicenseCheckedResult PreCheckLicense(Desk.Licenses.Requests.StatusReport report) {
             
             try {
                 RestSharp.RestClient      client = new RestSharp.RestClient(
@@ -171,7 +171,7 @@ namespace Desk.Licenses.Client
             return null;
         }
 
-        internal bool AddLicenseCount(Desk.Licenses.Requests2.DiagnosticsReport data) {
+        internal bool AddLicenseCount(Desk.Licenses.Requests.DiagnosticsReport data) {
             
             try {
                 RestSharp.RestClient        client = new RestSharp.RestClient(

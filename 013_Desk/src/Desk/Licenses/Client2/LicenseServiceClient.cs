@@ -8,8 +8,6 @@ using Checksums;
 using Desk.Licenses.Contracts;
 using Desk.Licenses.Model.Checked;
 using Desk.Licenses.Requests;
-using Desk.Licenses.Requests2;
-using Desk.Licenses.Requests3;
 using Desk.Licenses._localization;
 using MachineIdSource;
 

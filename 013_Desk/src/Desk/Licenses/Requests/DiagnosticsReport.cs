@@ -1,7 +1,6 @@
 using System;
-using Desk.Licenses.Requests;
 
-namespace Desk.Licenses.Requests2
+namespace Desk.Licenses.Requests
 {
     /// <summary>
     /// Request that adds to the count of a licence; ToString gives its SOAP envelope.

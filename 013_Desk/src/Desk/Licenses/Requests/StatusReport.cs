@@ -1,7 +1,6 @@
 using System;
-using Desk.Licenses.Requests;
 
-namespace Desk.Licenses.Requests3
+namespace Desk.Licenses.Requests
 {
     /// <summary>
     /// Request of the licence check; ToString gives its SOAP envelope.
