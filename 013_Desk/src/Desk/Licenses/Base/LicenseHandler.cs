@@ -587,12 +587,10 @@ namespace Desk.Licenses.Base
 			{
 				PropertyInfo[] properties = target.GetType().GetProperties();
 				LogDebug(StringTable.GetString(1715366931 << 6 ^ -1885665540) + target.GetType().Name);
-				PropertyInfo[] array = properties;
-				foreach (PropertyInfo propertyInfo in array)
+				foreach (PropertyInfo propertyInfo in properties)
 				{
 					if (propertyInfo.CanRead)
 					{
-						_ = propertyInfo.PropertyType;
 						object value = propertyInfo.GetValue(target);
 						if (value != null)
 						{
@@ -616,8 +614,7 @@ namespace Desk.Licenses.Base
 					}
 				}
 				FieldInfo[] fields = target.GetType().GetFields();
-				FieldInfo[] array2 = fields;
-				foreach (FieldInfo fieldInfo in array2)
+				foreach (FieldInfo fieldInfo in fields)
 				{
 					object value2 = fieldInfo.GetValue(target);
 					if (value2 != null)
