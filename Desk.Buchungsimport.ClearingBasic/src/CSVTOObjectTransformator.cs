@@ -21,7 +21,6 @@ namespace Desk.Buchungsimport.ClearingBasic
         }
         public string TransformCSV_To_Object()
         {
-            string Header = string.Empty;
             using (CSVManager.CSVManager manager = new CSVManager.CSVManager(_FileName, _delimiter, 0))
             {
                 List<List<string>> result = manager.Parse();
